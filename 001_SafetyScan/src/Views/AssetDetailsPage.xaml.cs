@@ -1,0 +1,30 @@
+using Splat;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SafetyScan.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AssetDetailsPage : ContentPage
+    {
+        readonly IVariables _Variables;
+
+        public AssetDetailsPage()
+        {
+            // Resolved before ScanHeader runs, which reads it; Splat returns null if no IVariables
+            // is registered.
+            _Variables = Locator.Current.GetService<IVariables>();
+            InitializeComponent();
+            // Not awaited, so the page opens first and the title view appears once the header
+            // fetch completes.
+            ScanHeader();
+        }
+
+        public async void ScanHeader()
+        {
+            var x = await _Variables.GetScanHeaderAsync();
+            Shell.SetTitleView(this, x);
+        }
+    }
+}

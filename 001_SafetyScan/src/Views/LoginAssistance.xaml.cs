@@ -1,0 +1,116 @@
+using System;
+using SafetyScan;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using SafetyScan.Helpers;
+using Sri.Xamarin.Localization;
+using Newtonsoft.Json;
+using System.Net.Http;
+using System.Collections.Generic;
+using SafetyScan.Models;
+using SafetyScan.Services;
+using Xamarin.Essentials;
+
+namespace SafetyScan.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LoginAssistance : ContentPage
+    {
+        IVariables vari = Splat.Locator.Current.GetService<IVariables>();
+
+        public LoginAssistance()
+        {
+            InitializeComponent();
+        }
+
+		/// <summary>
+		/// The page is expected to be shown modally, since closing pops the modal stack.
+		/// </summary>
+		async void OnDismissButtonClicked(object sender, EventArgs args) => await Navigation.PopModalAsync();
+
+
+        //Forgot Password
+        private async void EmailMyCredentialsCommand(System.Object sender, EventArgs e)
+        {
+            // Blank or whitespace-only input is rejected locally and no request is made; the text
+            // is otherwise sent exactly as typed.
+            if (string.IsNullOrWhiteSpace(EmailEntry.Text))
+            {
+                await Application.Current.MainPage.DisplayAlert(LocalizationResources.AppResources.AlertTitleNotification, LocalizationResources.AppResources.AlertMessageNotification, LocalizationResources.AppResources.BtnAlertOK);
+
+            }
+            else
+            {
+                var client = new RestService(null, null);
+                var parameters = new Dictionary<string, string>();
+                parameters["email"] = EmailEntry.Text;
+
+                var content = await client.PostWebServiceAsync(RestService.LoginHelpUrl, parameters);
+
+                // An empty or whitespace reply gets its own alert and stops here, before the JSON
+                // parse.
+                if (string.IsNullOrWhiteSpace(content))
+                {
+                    await Application.Current.MainPage.DisplayAlert(LocalizationResources.AppResources.AlertTitleNotification, LocalizationResources.AppResources.AlertMessageLoginAssistance, LocalizationResources.AppResources.BtnAlertOK);
+                    return;
+                }
+
+                var message = JsonConvert.DeserializeObject<string>(content);
+
+                // Strips every literal "/g" sequence from the reply before it is compared;
+                // DeserializeObject<string> expects the body to be a JSON string literal, so a
+                // plain-text reply makes that call throw.
+                message = message.Replace("/g", "");
+
+                
+                // Only the exact reply strings "Success-Verification" and "error" get their own
+                // alerts; any other non-empty reply counts as credentials sent and clears the
+                // entry.
+                if (message == "Success-Verification")
+                {
+                    await Application.Current.MainPage.DisplayAlert(LocalizationResources.AppResources.AlertTitleNotification, LocalizationResources.AppResources.AlertMessageVerification, LocalizationResources.AppResources.BtnAlertOK);
+                    EmailEntry.Text = "";
+                }
+                else if (message == "error")
+                {
+                    await Application.Current.MainPage.DisplayAlert(LocalizationResources.AppResources.AlertTitleNotification, LocalizationResources.AppResources.AlertMessageEmailNotFound, LocalizationResources.AppResources.BtnAlertOK);
+                }
+                else
+                {
+                    await Application.Current.MainPage.DisplayAlert(LocalizationResources.AppResources.AlertTitleNotification, LocalizationResources.AppResources.AlertMessageEmailSent, LocalizationResources.AppResources.BtnAlertOK);
+                    EmailEntry.Text = "";
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens the device mail composer addressed to support with a localized subject and an
+        /// empty body; any failure, including no mail support on the device, ends silently with no
+        /// alert.
+        /// </summary>
+        private async void EmailMyCredentialsCommandTwo(System.Object sender, EventArgs e)
+        {
+            try {
+                var ToRecipients = new List<string>(new[] { "support@helpdesk.example" });
+                var message = new EmailMessage
+                {
+                    Subject = LocalizationResources.AppResources.TxtEmailSubject,
+                    Body = "",
+                    To = ToRecipients
+                };
+                await Email.ComposeAsync(message);
+                }
+            catch (FeatureNotSupportedException fbsEx)
+            {
+
+                // Email is not supported on this device
+            } 
+            catch (Exception ex)                
+            {
+                            
+                // Some other exception occurred
+            }
+        }
+
+    }
+}
