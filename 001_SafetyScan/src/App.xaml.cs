@@ -85,14 +85,14 @@ namespace SafetyScan
 		public App()
         {
 			InitializeDi();
-            Platform.Init();
+            Sri.Xamarin.Platform.Init();
             LoadStyles();
             InitializeComponent();
 
             MainPage = new AppShell();
 			// The constructor blocks until the connection check finishes. Task.Run moves the await
 			// off the UI thread, so Wait does not deadlock on its continuation.
-			Task.Run(async () => { await Platform.CheckInternetConnection(); }).Wait();
+			Task.Run(async () => { await Sri.Xamarin.Platform.CheckInternetConnection(); }).Wait();
 
             VersionTracking.Track();
 		}
@@ -131,7 +131,7 @@ namespace SafetyScan
         {
             // The lazy registrations create each service only on its first lookup.
             Locator.CurrentMutable.RegisterLazySingleton<IVariables>(() => new Variables());
-            Locator.CurrentMutable.RegisterLazySingleton<IRestService>(() => new RestService(httpClient: null, unauthorizedRequestCommand: UnauthorizedRequestCommand));
+            Locator.CurrentMutable.RegisterLazySingleton<IRestService>(() => new RestService(variables: null, unauthorizedCommand: UnauthorizedRequestCommand));
             Locator.CurrentMutable.RegisterLazySingleton<IRoutingService>(() => new ShellRoutingService());
             Locator.CurrentMutable.RegisterLazySingleton<IIdentityService>(() => new IdentityService(logProvider: null, authServerAddress: null, httpClient: null));
             Locator.CurrentMutable.RegisterLazySingleton<IDialogService>(() => new DialogService());

@@ -9,7 +9,6 @@ using SafetyScan.Services;
 using SafetyScan.Helpers;
 using Sri.Xamarin.Pages;
 using Sri.Xamarin.Models;
-using Xamarin.CommunityToolkit.Converters;
 using System.Windows.Input;
 using Xamarin.Essentials;
 

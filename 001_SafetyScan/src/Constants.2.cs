@@ -1,6 +1,6 @@
 namespace SafetyScan
 {
-    public class Constants
+    public partial class Constants
     {
         public const string SAFETY_SCAN_BASE_URL = "https://safetyscan-api.example/v1/";
         public const string USER_ENDPOINT = "user";

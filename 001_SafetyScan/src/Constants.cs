@@ -2,7 +2,7 @@ using SQLite;
 
 namespace SafetyScan {
 
-    public class Constants {
+    public partial class Constants {
         public const string ServerDomain = "https://login.vendor.example/";
         public const string SystemKeyPassword = "SYSTEM_KEY_PASSWORD_PLACEHOLDER";
         public const string SafetyDocsProductId = "7";

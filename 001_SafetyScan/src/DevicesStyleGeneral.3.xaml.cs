@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyScan
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DevicesStyleGeneral : ResourceDictionary
     {
         /// <summary>

@@ -9,11 +9,6 @@ namespace SafetyScan
 		/// Builds every style in code; styles later in InitializeComponent read earlier keys via
 		/// this[...], so keys must be added before they are looked up.
 		/// </summary>
-		public DevicesStyleSmall()
-		{
-			InitializeComponent();
-		}
-
         private void InitializeComponent()
         {
             Add("Primary", Color.FromHex("#0A9C4A"));

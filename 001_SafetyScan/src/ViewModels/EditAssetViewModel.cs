@@ -8,8 +8,8 @@ using Xamarin.Forms;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Splat;
 
-using Quararel.Xamarin.Models;
-using Quararel.Xamarin.Services;
+using Sri.Xamarin.Models;
+using Sri.Xamarin.Services;
 using SafetyScan.Models;
 using SafetyScan.Services;
 using SafetyScan.Models.Enums;

@@ -381,7 +381,7 @@ namespace SafetyScan.ViewModels
                 // The random state value is sent with the request and must come back unchanged; a
                 // missing or different value means the callback is rejected.
                 var state = CreateState();
-                var authUrl = new Uri("https://login.microsoftonline.com/common/oauth2/authorize?client_id=YOUR_CLIENT_ID&response_type=code&redirect_uri=safetyscan://auth&scope=openid&state=" + state + "&response_mode=query");
+                var authUrl = new Uri((Environment.GetEnvironmentVariable("SAFETYSCAN_SIGNIN") ?? "https://login.microsoftonline.com") + "/common/oauth2/authorize?client_id=YOUR_CLIENT_ID&response_type=code&redirect_uri=safetyscan://auth&scope=openid&state=" + state + "&response_mode=query");
                 var callbackUrl = new Uri("safetyscan://auth");
 
                 var result = await WebAuthenticator.AuthenticateAsync(authUrl, callbackUrl);         
@@ -428,7 +428,7 @@ namespace SafetyScan.ViewModels
             formInputs["code"] = code;
             formInputs["redirect_uri"] = "safetyscan://auth";
 
-            var microsoftResponse = await _RestService.PostWebServiceAsync("https://login.microsoftonline.com/common/oauth2/token", formInputs);
+            var microsoftResponse = await _RestService.PostWebServiceAsync((Environment.GetEnvironmentVariable("SAFETYSCAN_SIGNIN") ?? "https://login.microsoftonline.com") + "/common/oauth2/token", formInputs);
 
             var microsoftModel = string.IsNullOrWhiteSpace(microsoftResponse) ? null : JsonConvert.DeserializeObject<MicrosoftAuthResponse>(microsoftResponse);
 

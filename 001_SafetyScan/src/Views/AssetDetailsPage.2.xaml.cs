@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyScan.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AssetDetailsPage : ContentPage
     {
         private sealed partial class j

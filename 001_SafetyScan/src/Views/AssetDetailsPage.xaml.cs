@@ -16,6 +16,7 @@ namespace SafetyScan.Views
             // is registered.
             _Variables = Locator.Current.GetService<IVariables>();
             InitializeComponent();
+            SetHistoryTemplates();
             // Not awaited, so the page opens first and the title view appears once the header
             // fetch completes.
             ScanHeader();

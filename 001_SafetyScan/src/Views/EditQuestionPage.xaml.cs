@@ -1,4 +1,3 @@
-using SafetyScan.Interfaces;
 
 using System;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using SafetyScan;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SafetyScan.Helpers;
-using Sri.Xamarin.Localization;
 using Newtonsoft.Json;
 using System.Net.Http;
 using System.Collections.Generic;

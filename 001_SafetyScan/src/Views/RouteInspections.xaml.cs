@@ -1,11 +1,9 @@
-using Xamarin.CommunityToolkit.Extensions;
 using SafetyScan.ViewModels;
 using System;
 using Splat;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SriXamarin = Sri.Xamarin;
-using SafetyScan.Interfaces;
 
 namespace SafetyScan.Views
 {

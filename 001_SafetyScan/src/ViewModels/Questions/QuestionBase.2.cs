@@ -14,27 +14,12 @@ using Xamarin.Essentials;
 using Splat;
 namespace SafetyScan.ViewModels.Questions
 {
-    public abstract class QuestionBase : INotifyPropertyChanged
+    public abstract partial class QuestionBase : INotifyPropertyChanged
     {
-        bool _IsChecked;
-        CheckboxColor _CheckColor;
         bool _HasReferenceLink;
         string _ReferenceLinkName;
 
-        public Inspection Item { get; }
-        public bool CanChangeWithoutEditing { get; protected set; }
-        protected Func<QuestionBase, Task> OpenQuestionDetailsFunc { get; private set; }
         protected IDialogService DialogService { get; }
-        public bool IsChecked
-        {
-            get { return _IsChecked; }
-            set { SetProperty(ref _IsChecked, value); }
-        }
-        public CheckboxColor CheckColor
-        {
-            get { return _CheckColor; }
-            set { SetProperty(ref _CheckColor, value); }
-        }
         public bool HasReferenceLink
         {
             get { return _HasReferenceLink; }
@@ -67,8 +52,6 @@ namespace SafetyScan.ViewModels.Questions
             OpenReferenceLinkCommand = new AsyncCommand(OpenReferenceLink);
         }
 
-        public abstract QuestionType QuestionTypeId { get; }
-
         public virtual void TearDown()
         {
         }
@@ -79,8 +62,6 @@ namespace SafetyScan.ViewModels.Questions
             return Task.Run(() => { });
         }
 
-        public abstract void ResetToPreviousValue();
-
         public bool IsAnswered()
         {
             // Item must not be null here. A non-blank option value counts as an answer; otherwise
@@ -89,42 +70,9 @@ namespace SafetyScan.ViewModels.Questions
             return !String.IsNullOrWhiteSpace(Item.ItemOptionValue) || (!String.IsNullOrWhiteSpace(Item.ItemValue) && Item.ItemValue != "0");
         }
 
-        protected bool SetProperty<T>(ref T backingStore, T value, [CallerMemberName] string propertyName = "", Action onChanged = null)
-        {
-            // An equal value returns false and raises no PropertyChanged. On a change, onChanged
-            // runs before the notification.
-            if (EqualityComparer<T>.Default.Equals(backingStore, value))
-            {
-                return false;
-            }
-
-            backingStore = value;
-
-            onChanged?.Invoke();
-
-            OnPropertyChanged(propertyName);
-            return true;
-        }
-
-        #region INotifyPropertyChanged
-        public event PropertyChangedEventHandler PropertyChanged;
-        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = "")
-        {
-            // Copying the handler first means an unsubscribe between the null check and the call
-            // cannot null it.
-            var changed = PropertyChanged;
-            if (changed == null)
-                return;
-
-            changed.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
-        #endregion
-
         protected void OnQuestionValueChanged(string newValue)
         {
         }
-
-        public abstract Task<bool> Save(bool showWarnings = true);
 
         /// <summary>
         /// Item.Reference is passed unchanged. Whether it is an absolute URI is recorded only in

@@ -12,7 +12,7 @@ namespace SafetyScan.ViewModels.Questions
     /// Base for each question type. Every concrete subclass must have a public constructor taking
     /// one Inspection and must accept null, because QuestionFactory calls it that way.
     /// </summary>
-    public abstract class QuestionBase : BaseViewModel
+    public abstract partial class QuestionBase : BaseViewModel
     {
         //Note: This is also saved as "Item"
         Inspection _Inspection;
@@ -116,12 +116,6 @@ namespace SafetyScan.ViewModels.Questions
         }
         
         public Action<QuestionBase> OnValueChanged { get; set; }
-
-        public QuestionBase(Inspection item)
-        {
-            Item = item;
-            _CanChangeWithoutEditing = false;
-        }
 
         /// <summary>
         /// Does nothing when OpenQuestionDetailsFunc is not set.
