@@ -4,8 +4,8 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export SAFETYSCAN_SERVER="${SAFETYSCAN_SERVER:-http://127.0.0.1:5080}"
 export SAFETYSCAN_SIGNIN="${SAFETYSCAN_SIGNIN:-$SAFETYSCAN_SERVER}"
-dotnet build stubs/AndroidLauncher/AndroidLauncher.csproj -v q -nologo
-dotnet build stubs/SafetyScanServer/SafetyScanServer.csproj -v q -nologo
+dotnet build stubs/AndroidLauncher/AndroidLauncher.csproj -v q -nologo -clp:ErrorsOnly
+dotnet build stubs/SafetyScanServer/SafetyScanServer.csproj -v q -nologo -clp:ErrorsOnly
 dotnet run --no-build --project stubs/SafetyScanServer -- --urls "$SAFETYSCAN_SERVER" > /tmp/safetyscan-server.log 2>&1 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
