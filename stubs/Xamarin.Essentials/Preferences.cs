@@ -12,8 +12,6 @@ namespace Xamarin.Essentials
 
         public static void Remove(string key) => SettingsFile.Set(_Section, key, null);
 
-        public static void Clear() => SettingsFile.Clear(_Section);
-
         public static string Get(string key, string defaultValue) => SettingsFile.Get(_Section, key) ?? defaultValue;
 
         public static int Get(string key, int defaultValue) =>
@@ -72,16 +70,6 @@ namespace Xamarin.Essentials
                     values[key] = value;
                 Save(all);
                 return found;
-            }
-        }
-
-        internal static void Clear(string section)
-        {
-            lock (_Lock)
-            {
-                var all = Load();
-                all.Remove(section);
-                Save(all);
             }
         }
 
