@@ -55,8 +55,9 @@ namespace SafetyScan.Tests
             if (_Server != null)
                 await _Server.DisposeAsync();
             _Server = await SafetyScanServer.ServerHost.StartAsync(Url);
-            if (newDevice && Directory.Exists(_DataHome))
-                Directory.Delete(_DataHome, true);
+            // The stored session goes; the menu database stays, as App keeps it open for the process.
+            if (newDevice && Directory.Exists(Path.Combine(_DataHome, "SafetyScan")))
+                Directory.Delete(Path.Combine(_DataHome, "SafetyScan"), true);
             Directory.CreateDirectory(_DataHome);
             _Lines.Clear();
             lock (Alerts) Alerts.Clear();

@@ -95,9 +95,10 @@ namespace SafetyScan.ViewModels
 
         private async Task LoadTasks()
         {
-            // Cleared before the fetch so an error or an empty result shows an empty list.
-            Tasks.Clear();
             List<ScheduledTask> tasks = await TryToGetTasksFromService();
+            // Cleared after the fetch so an error or an empty result shows an empty list, and two
+            // overlapping loads do not both add their tasks.
+            Tasks.Clear();
             if (tasks?.Count > 0)
             {
                 // Frequency and status names are translated only for WatchEHS in a language other
