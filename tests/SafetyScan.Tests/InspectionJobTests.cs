@@ -1,0 +1,136 @@
+using SafetyScan.Services;
+using SafetyScan.ViewModels;
+using Splat;
+using Sri.Xamarin.Controls;
+using Xamarin.Forms;
+using Xunit;
+using static SafetyScan.Tests.AppDriver;
+
+namespace SafetyScan.Tests
+{
+    public class InspectionJobTests
+    {
+        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
+
+        static T Find<T>() => All(Shell.Current.CurrentPage).OfType<T>().First();
+
+        static IRestService Rest => Locator.Current.GetService<IRestService>();
+        // Signs in, finds the tag and presses Inspect.
+        static async Task InspectAsync(string tag)
+        {
+            await LoginAsync();
+            await OnMain(() => ((MainViewModel)Shell.Current.CurrentPage.BindingContext).AdhocInspectionCommand.ExecuteAsync());
+            var find = await Vm<FindAssetViewModel>();
+            await OnMain(() => { find.AssetTag = tag; return find.LookupCommand.ExecuteAsync(); });
+            var details = await Vm<AssetDetailsViewModel>();
+            await OnMain(() => details.InspectCommand.ExecuteAsync());
+        }
+
+        static async Task<EditInspectionViewModel> ListAsync(int count = 6)
+        {
+            await WaitForPage("EditInspectionPage");
+            var edit = await Vm<EditInspectionViewModel>();
+            await WaitFor(() => edit.Questions.Count == count && !edit.IsBusy, "questions");
+            return edit;
+        }
+
+        static async Task<EditQuestionViewModel> OpenAsync(int i)
+        {
+            var edit = await ListAsync();
+            await OnMain(() => edit.SetSelectedQuestionCommand.Execute(edit.Questions[i]));
+            await WaitForPage("EditQuestionPage");
+            return await Vm<EditQuestionViewModel>();
+        }
+
+        // Taps question i of the list, answers it on its EditQuestionPage and saves it.
+        static async Task AnswerAsync(int i, Action<EditQuestionViewModel> answer)
+        {
+            var q = await OpenAsync(i);
+            await OnMain(() => { answer(q); return q.SaveCommand.ExecuteAsync(); });
+        }
+
+        [Fact]
+        public async Task AllSixTypesAnsweredAndCompletedShowInSummaryHistoryAndDetails()
+        {
+            await InspectAsync("FL-3001");
+            Answer = (title, message) => true;
+            Assert.Equal("Forklift Daily Pre-Use", (await ListAsync()).ChecklistName);
+            await AnswerAsync(1, q => Find<Picker>().SelectedIndex = 1);
+            await AnswerAsync(2, q => Find<Entry>().Text = "95");
+            await AnswerAsync(3, q => Find<Xamarin.Forms.DatePicker>().Date = new DateTime(2024, 3, 7));
+            await AnswerAsync(4, q => { Find<Entry>().Text = "Chain oiled"; q.WasCorrected = true; });
+            await AnswerAsync(5, q => Find<Picker>().SelectedIndex = 3);
+            var edit = await ListAsync();
+            await OnMain(() => Find<CheckBox>().IsChecked = true);
+            await OnMain(() => edit.SaveAndCompleteCommand.Execute(null));
+
+            await WaitForPage("MainPage");
+            await WaitFor(() => Saw("Toast: Inspection saved and completed."), "toast");
+            var main = await Vm<MainViewModel>();
+            await WaitFor(() => main.InspectionCounts.StartsWith("Today: 1 "), "counts");
+            Assert.Contains(Alerts, a => a.StartsWith("Reading Out of Range | Let the hydraulics") && a.EndsWith("Yes"));
+            var last = (await Rest.GetInspectionHistory("4"))[0];
+            var details = await Rest.GetInspectionDetail(last.InspectionId.ToString());
+            Assert.Equal(new[] { "Yes", "Half", "95 C", "03/07/2024", "Chain oiled", "Poor" }, details.Select(d => d.Response));
+            Assert.Equal("No No Yes No No No", string.Join(" ", details.Select(d => d.Failed)));
+            Assert.Equal(("Yes", "Yes"), (last.Failed, details[4].CorrectedImmediately));
+        }
+
+        [Fact]
+        public async Task FailedQuestionOpensAndKeepsFlagsNotesAndPhotos()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "safetyscan-photo.jpg");
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+            Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", file);
+            await InspectAsync("FL-3001");
+            await ListAsync();
+            await OnMain(() => Find<CheckBox>().IsChecked = true);
+            await OnMain(() => Find<CheckBox>().IsChecked = false);
+            await WaitForPage("EditQuestionPage");
+            var question = await Vm<EditQuestionViewModel>();
+            Assert.True(question.IsFailed && question.ShowNotes && !question.ShowWasCorrected);
+            PhotoPicker picker = await OnMain(() => Find<PhotoPicker>());
+            Task Press(string text) => OnMain(() => ((IButtonController)All(picker).OfType<Button>().First(b => b.Text == text)).SendClicked());
+            await Press("Take Photo");
+            await Press("Choose Photo");
+            Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", null);
+            await OnMain(() => { picker.SelectedPhotoIndex = 0; picker.DescriptionFromEditor = "Wire loose"; question.Notes = "Horn silent"; question.ShouldMonitor = true; });
+            await Press("Update Description");
+            await OnMain(() => question.SaveCommand.ExecuteAsync());
+
+            question = await OpenAsync(0);
+            await WaitFor(() => question.Photos.Count == 2, "photos from the server");
+            picker = await OnMain(() => Find<PhotoPicker>());
+            await OnMain(() => picker.SelectedPhotoIndex = 1);
+            await Press("Delete Photo");
+            await OnMain(() => question.SaveCommand.ExecuteAsync());
+
+            var edit = await ListAsync();
+            var item = edit.Questions[0].Item;
+            Assert.Equal(("F", "Y", "Y", "Horn silent"), (item.ItemOptionValue, item.FailedFlag, item.MonitorFlag, item.Notes));
+            Assert.Equal("Wire loose", Assert.Single(await Rest.GetPhotos(item.InspectionId.ToString(), item.InspectionItemId)).Description);
+            Assert.Contains(Alerts, a => a.Contains("Tag the forklift out of service."));
+            await OnMain(() => edit.SaveCommand.Execute(null));
+            await WaitForPage("MainPage");
+            await WaitFor(() => Saw("Toast: Inspection saved."), "toast");
+        }
+
+        [Fact]
+        public async Task CancelAsksAndReturnsToAssetDetails()
+        {
+            await InspectAsync("FE-1001");
+            var choose = await Vm<ChooseChecklistViewModel>();
+            await WaitFor(() => choose.Checklists.Count == 2, "checklists");
+            await OnMain(() => Find<Picker>().SelectedIndex = 1);
+            var edit = await ListAsync(3);
+            Assert.Equal("Fire Extinguisher Annual Service", edit.ChecklistName);
+            await OnMain(() => edit.CancelCommand.Execute(null));
+            await WaitFor(() => LastAlert().StartsWith("Cancel Inspection") && LastAlert().EndsWith("| No"), "no");
+            Assert.IsType<Views.EditInspectionPage>(await OnMain(() => Shell.Current.CurrentPage));
+            Answer = (title, message) => true;
+            await OnMain(() => edit.BackButtonCommand.Execute(BackNavigationSource.ShellNavigation));
+            await WaitForPage("AssetDetailsPage");
+            Assert.EndsWith("| Yes", LastAlert());
+        }
+    }
+}
