@@ -86,7 +86,7 @@ namespace Xamarin.Forms
 
             public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => _Http.GetStreamAsync(uri, cancellationToken);
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new HeadlessStorage();
 
             public void OpenUriAction(Uri uri) => Headless.Print("Open: " + uri);
 
@@ -94,6 +94,26 @@ namespace Xamarin.Forms
 
             /// <summary>Nothing is drawn, so views have no native size.</summary>
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest();
+        }
+
+        /// <summary>The app's private files (Xamarin.Forms keeps its image cache there): a folder under the local application data.</summary>
+        private sealed class HeadlessStorage : IIsolatedStorageFile
+        {
+            private static string Full(string path) =>
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "IsolatedStorage", path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult<DateTimeOffset>(File.GetLastWriteTime(Full(path)));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+                Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         /// <summary>Animation frames every 16 ms on the main thread.</summary>

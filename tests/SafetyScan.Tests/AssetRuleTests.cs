@@ -1,0 +1,108 @@
+using SafetyScan.Controls;
+using SafetyScan.Services;
+using SafetyScan.ViewModels;
+using SkiaSharp;
+using Splat;
+using Xamarin.Forms;
+using Xunit;
+using static SafetyScan.Tests.AppDriver;
+using static SafetyScan.Tests.AssetJobTests;
+
+namespace SafetyScan.Tests
+{
+    public class AssetRuleTests
+    {
+        [Theory]
+        [InlineData(" ", "FE-1002", "Please correct the following: | Name is required.\r\n | OK")]
+        [InlineData("Lobby", "", "Please correct the following: | Barcode tag is required.\r\n | OK")]
+        [InlineData("", " ", "Please correct the following: | Name is required.\r\nBarcode tag is required.\r\n | OK")]
+        [InlineData("Lobby", "FE-1001", "Error | Tag ID FE-1001 is already in use. | OK")]
+        public async Task EditAssetSaveRefusesAnEmptyNameOrTagAndShowsTheServersError(string name, string tag, string alert)
+        {
+            var details = await DetailsAsync("FE-1002");
+            await OnMain(() => details.EditAssetCommand.ExecuteAsync());
+            var edit = await EditorAsync();
+            await OnMain(() => { edit.Name = name; edit.AssetTag = tag; });
+            await OnMain(() => edit.SaveCommand.ExecuteAsync());
+            Assert.Equal(alert, LastAlert());
+            Assert.Equal("EditAssetPage", await OnMain(() => Shell.Current.CurrentPage.GetType().Name));
+            Assert.Equal("Fire Extinguisher - Lobby", (await Locator.Current.GetService<IRestService>().GetAsset("FE-1002")).Name);
+        }
+
+        [Theory]
+        [InlineData(true, "AssetDetailsPage", "R")]
+        [InlineData(false, "ReplaceAssetPage", "A")]
+        public async Task ReplaceByAFoundAssetOnlyWhenConfirmed(bool confirm, string page, string oldStatus)
+        {
+            var details = await DetailsAsync("FL-3002");
+            await OnMain(() => details.ReplaceAssetCommand.ExecuteAsync());
+            await WaitForPage("ReplaceAssetPage");
+            var replace = await Vm<ReplaceAssetViewModel>();
+            await OnMain(() => replace.AssetTagToLookup = "FL-3003");
+            await OnMain(() => replace.LookupCommand.ExecuteAsync());
+            Assert.Equal((false, true, "Forklift #3 (spare)"), (replace.IsLookupShown, replace.IsReplacementInfoShown, replace.ReplacementName));
+
+            Answer = (title, message) => confirm;
+            await OnMain(() => replace.ReplaceCommand.ExecuteAsync());
+            await WaitForPage(page);
+            Assert.Equal(confirm, Saw("Toast: Asset replaced."));
+            Assert.Equal(oldStatus, (await Locator.Current.GetService<IRestService>().GetAsset("FL-3002")).AssetStatus);
+        }
+
+        [Fact]
+        public async Task DecliningANewAssetForAnUnknownReplacementTagKeepsTheLookup()
+        {
+            var details = await DetailsAsync("FL-3002");
+            await OnMain(() => details.ReplaceAssetCommand.ExecuteAsync());
+            await WaitForPage("ReplaceAssetPage");
+            var replace = await Vm<ReplaceAssetViewModel>();
+            await OnMain(() => replace.AssetTagToLookup = "NO-SUCH-TAG");
+            await OnMain(() => replace.LookupCommand.ExecuteAsync());
+            Assert.StartsWith("Asset Not Found | ", LastAlert());
+            Assert.Equal((true, false, false), (replace.IsLookupShown, replace.IsReplacementInfoShown, replace.IsBusy));
+            Assert.Equal("ReplaceAssetPage", await OnMain(() => Shell.Current.CurrentPage.GetType().Name));
+        }
+
+        /// <summary>No picture (capture cancelled) or a picture without a barcode: nothing is scanned or looked up.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task ScanWithoutABarcodeLooksNothingUp(bool blankPicture)
+        {
+            var find = await LookupAsync(null);
+            lock (Alerts) Alerts.Clear();
+            var path = Path.Combine(Path.GetTempPath(), $"blank-{Environment.ProcessId}.png");
+            using (var bitmap = new SKBitmap(200, 100))
+            using (var file = File.Create(path))
+            {
+                bitmap.Erase(SKColors.White);
+                bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
+            }
+            Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", blankPicture ? path : null);
+            try
+            {
+                var scanner = (await Find<BarcodeScanner>()).Single();
+                await OnMain(() => ((IButtonController)scanner.Content).SendClicked());
+            }
+            finally { Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", null); }
+            Assert.Null(find.ScannedAssetTag);
+            Assert.Empty(Alerts);
+            Assert.Equal("FindAssetPage", await OnMain(() => Shell.Current.CurrentPage.GetType().Name));
+        }
+
+        /// <summary>
+        /// The device stand-in's display (1080x1920 px at density 2.625, 411x731 dp) is within the
+        /// 460x768 dp limits, so the app loads the small-device styles. The stand-in has one fixed
+        /// display, so the general-style branch cannot be reached here.
+        /// </summary>
+        [Fact]
+        public async Task ASmallDisplayGetsTheSmallDeviceStyles()
+        {
+            await StartAsync();
+            Assert.True(App.IsASmallDevice());
+            var merged = await OnMain(() => Application.Current.Resources.MergedDictionaries.ToList());
+            Assert.Contains(DevicesStyleSmall.SharedInstance, merged);
+            Assert.DoesNotContain(DevicesStyleGeneral.SharedInstance, merged);
+        }
+    }
+}
