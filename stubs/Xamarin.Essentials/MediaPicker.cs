@@ -41,8 +41,6 @@ namespace Xamarin.Essentials
     {
         public static Task<Location> GetLocationAsync() => Task.FromResult(Position());
 
-        public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Position());
-
         /// <summary>SAFETYSCAN_LOCATION as "lat,lon"; 0,0 when unset.</summary>
         private static Location Position()
         {

@@ -60,14 +60,7 @@ namespace SafetyScan.Services.Identity
                 _Variables.RefreshToken = tokens.RefreshToken;
 
                 // The id token's second part holds the claims the web service reads.
-                var user = await _RestService.ProcessLoginTokenAsync(tokens.IdToken.Split('.')[1]);
-                if (user == null)
-                {
-                    return false;
-                }
-
-                _Variables.LoadVariablesAfterSuccessfulLogin(user, user.SessionToken);
-                return true;
+                return LoadUser(await _RestService.ProcessLoginTokenAsync(tokens.IdToken.Split('.')[1]));
             }
             catch
             {
@@ -79,19 +72,26 @@ namespace SafetyScan.Services.Identity
         {
             try
             {
-                var user = await _RestService.VerifyUUIDAsync();
-                if (user == null)
-                {
-                    return false;
-                }
-
-                _Variables.LoadVariablesAfterSuccessfulLogin(user, user.SessionToken);
-                return true;
+                return LoadUser(await _RestService.VerifyUUIDAsync());
             }
             catch
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Keeps the user the web service let in, with the session it gave.
+        /// </summary>
+        private bool LoadUser(ScanUser user)
+        {
+            if (user == null)
+            {
+                return false;
+            }
+
+            _Variables.LoadVariablesAfterSuccessfulLogin(user, user.SessionToken);
+            return true;
         }
     }
 }
