@@ -317,7 +317,8 @@ namespace SafetyScan
                 {
                     var w = args.Target.Location.OriginalString.Trim().ToLower();
                     // Don't do initial check the while the user is still on the Loading page with LoadingViewModel
-                    if ((_Variables.Auth == 0) && (w != "///login") || (_StartUpAuthChecked == 1 && w == "//loading"))
+                    // Login Assistance opens over the login page as a modal, which Shell navigates too, and closes again
+                    if ((_Variables.Auth == 0) && (w != "///login") && !(CurrentPage is LoginPage && args.Source == ShellNavigationSource.Push || CurrentPage is LoginAssistance) || (_StartUpAuthChecked == 1 && w == "//loading"))
                     {
                         args.Cancel();
                     }

@@ -251,6 +251,7 @@ namespace SafetyScan
             AllowReplaceAsset = string.Empty;
             // Null, not empty, so the secure entry is deleted rather than overwritten.
             SessionToken = null;
+            RefreshToken = null;
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ class Service
                 var u = UserByName(r["username"]);
                 if (u == null) return Reply("Invalid");
                 if (S(u, "_Status") != "") return Reply(S(u, "_Status"));
-                return Devices(u).Any(d => d.ToString() == r["uuid"]) ? Arr(SignedIn(u, r["uuid"])) : Reply("Invalid UUID", r["uuid"]);
+                return Known(u, r["uuid"]) ? Arr(SignedIn(u, r["uuid"])) : Reply("Invalid UUID", r["uuid"]);
             },
             ["processloginToken"] = r =>
             {
@@ -333,14 +333,14 @@ class Service
         if (u == null || S(u, "_Login") != "" || S(u, "Password") != r["password"]) return Reply("Invalid");
         if (S(u, "_Status") != "") return Reply(S(u, "_Status"));
         var uuid = r["uuid"];
-        if (!Devices(u).Any(d => d.ToString() == uuid))
+        if (!Known(u, uuid))
         {
-            // A device without an id yet gets one; an unknown device keeps its own. The access code registers it.
+            // A device without an id yet gets one; an unknown device keeps its own. The access code registers it
+            // under an id that names its user, so it still works after the stand-in restarts.
             var fresh = uuid == "" || uuid == "xxxxxx";
             if (r["accessCode"] == "") return Reply(fresh ? "New Device" : "Invalid UUID", fresh ? NewUuid() : uuid);
             if (r["accessCode"] != S(u, "_AccessCode")) return Reply("Invalid Access Code");
-            if (fresh) uuid = NewUuid();
-            Devices(u).Add(uuid);
+            uuid = "dev." + B64(S(u, "Email"));
         }
         return Arr(SignedIn(u, uuid));
     }
@@ -420,6 +420,8 @@ class Service
         name.Trim() == "" ? null : _Store.List("users").FirstOrDefault(u => Same(S(u, "UserName"), name) || Same(S(u, "Email"), name));
 
     static JsonArray Devices(JsonObject u) => (u["_Devices"] ??= new JsonArray()).AsArray();
+
+    static bool Known(JsonObject u, string uuid) => uuid == "dev." + B64(S(u, "Email")) || Devices(u).Any(d => d.ToString() == uuid);
 
     JsonObject SignedIn(JsonObject u, string uuid)
     {

@@ -93,6 +93,7 @@ namespace SafetyScan.Tests
             Task Press(string text) => OnMain(() => ((IButtonController)All(picker).OfType<Button>().First(b => b.Text == text)).SendClicked());
             await Press("Take Photo");
             await Press("Choose Photo");
+            await WaitFor(() => question.Photos.Count == 2, "photos taken");
             Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", null);
             await OnMain(() => { picker.SelectedPhotoIndex = 0; picker.DescriptionFromEditor = "Wire loose"; question.Notes = "Horn silent"; question.ShouldMonitor = true; });
             await Press("Update Description");
