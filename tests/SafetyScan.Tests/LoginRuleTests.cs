@@ -39,6 +39,16 @@ namespace SafetyScan.Tests
             Assert.Equal("LoginPage", await OnMain(() => Shell.Current.CurrentPage.GetType().Name));
         }
 
+        [Fact]
+        public async Task SecondLoginTapWhileTheFirstRunsDoesNothing()
+        {
+            await StartAsync();
+            var login = await Vm<LoginViewModel>();
+            await OnMain(() => { login.Username = "onhold@example.com"; login.Password = Password; });
+            await OnMain(() => Task.WhenAll(login.LoginCommand.ExecuteAsync(), login.LoginCommand.ExecuteAsync()));
+            Assert.Single(Alerts);
+        }
+
         [Theory]
         [InlineData("", "AlertMessageNotification", "")]                                           // no request
         [InlineData("nobody@example.com", "AlertMessageEmailNotFound", "nobody@example.com")]     // "error"
