@@ -56,6 +56,19 @@ namespace SafetyScan.Tests
             return await Vm<AssetDetailsViewModel>();
         }
 
+        /// <summary>The replace page of the asset with the first tag, after looking up the second (alerts answered by answer).</summary>
+        internal static async Task<ReplaceAssetViewModel> ReplaceLookupAsync(string tag, string replacementTag, Func<string, string, bool> answer = null)
+        {
+            var details = await DetailsAsync(tag);
+            Answer = answer;
+            await OnMain(() => details.ReplaceAssetCommand.ExecuteAsync());
+            await WaitForPage("ReplaceAssetPage");
+            var replace = await Vm<ReplaceAssetViewModel>();
+            await OnMain(() => replace.AssetTagToLookup = replacementTag);
+            await OnMain(() => replace.LookupCommand.ExecuteAsync());
+            return replace;
+        }
+
         /// <summary>The asset editor, once its pick lists are loaded.</summary>
         internal static async Task<EditAssetViewModel> EditorAsync()
         {
@@ -197,13 +210,7 @@ namespace SafetyScan.Tests
         [Fact]
         public async Task ReplaceAnAssetByANewlyCreatedOne()
         {
-            var details = await DetailsAsync("FE-1001");
-            await OnMain(() => details.ReplaceAssetCommand.ExecuteAsync());
-            await WaitForPage("ReplaceAssetPage");
-            var replace = await Vm<ReplaceAssetViewModel>();
-            Answer = (title, message) => true;
-            await OnMain(() => replace.AssetTagToLookup = "FE-1009");
-            await OnMain(() => replace.LookupCommand.ExecuteAsync());
+            var replace = await ReplaceLookupAsync("FE-1001", "FE-1009", (title, message) => true);
             var edit = await EditorAsync();
             await OnMain(() => { edit.Name = "Dock extinguisher"; edit.SelectedAssetType = edit.AssetTypes[0]; });
             await OnMain(() => edit.SaveCommand.ExecuteAsync());

@@ -34,12 +34,7 @@ namespace SafetyScan.Tests
         [InlineData(false, "ReplaceAssetPage", "A")]
         public async Task ReplaceByAFoundAssetOnlyWhenConfirmed(bool confirm, string page, string oldStatus)
         {
-            var details = await DetailsAsync("FL-3002");
-            await OnMain(() => details.ReplaceAssetCommand.ExecuteAsync());
-            await WaitForPage("ReplaceAssetPage");
-            var replace = await Vm<ReplaceAssetViewModel>();
-            await OnMain(() => replace.AssetTagToLookup = "FL-3003");
-            await OnMain(() => replace.LookupCommand.ExecuteAsync());
+            var replace = await ReplaceLookupAsync("FL-3002", "FL-3003");
             Assert.Equal((false, true, "Forklift #3 (spare)"), (replace.IsLookupShown, replace.IsReplacementInfoShown, replace.ReplacementName));
 
             Answer = (title, message) => confirm;
@@ -52,12 +47,7 @@ namespace SafetyScan.Tests
         [Fact]
         public async Task DecliningANewAssetForAnUnknownReplacementTagKeepsTheLookup()
         {
-            var details = await DetailsAsync("FL-3002");
-            await OnMain(() => details.ReplaceAssetCommand.ExecuteAsync());
-            await WaitForPage("ReplaceAssetPage");
-            var replace = await Vm<ReplaceAssetViewModel>();
-            await OnMain(() => replace.AssetTagToLookup = "NO-SUCH-TAG");
-            await OnMain(() => replace.LookupCommand.ExecuteAsync());
+            var replace = await ReplaceLookupAsync("FL-3002", "NO-SUCH-TAG");
             Assert.StartsWith("Asset Not Found | ", LastAlert());
             Assert.Equal((true, false, false), (replace.IsLookupShown, replace.IsReplacementInfoShown, replace.IsBusy));
             Assert.Equal("ReplaceAssetPage", await OnMain(() => Shell.Current.CurrentPage.GetType().Name));
