@@ -118,9 +118,10 @@ namespace SafetyScan.Tests
             await OnMain(() => Shell.Current.Navigation.PopAsync());
             await WaitForPage("FindAssetPage");
             Answer = (title, message) => title == "Asset Not Found";
-            await OnMain(() => find.AssetTag = "NEW-7001");
-            await OnMain(() => find.LookupCommand.ExecuteAsync());
+            // Enter in the entry, then a tap on Look Up while that lookup runs: one lookup.
+            await OnMain(() => { var entry = (Entry)Walk(Shell.Current.CurrentPage).Single(e => e is Entry); entry.Text = "NEW-7001"; entry.SendCompleted(); LoginJobTests.Click(Shell.Current.CurrentPage, "Look Up"); });
             await WaitForPage("EditAssetPage");
+            Assert.Single(Alerts, a => a.StartsWith("Asset Not Found"));
             var edit = await Vm<EditAssetViewModel>();
             await WaitFor(() => edit.AssetTag == "NEW-7001", "tag in editor");
         }
@@ -217,7 +218,9 @@ namespace SafetyScan.Tests
             await WaitForPage("ReplaceAssetPage");
             await WaitFor(() => replace.IsReplacementInfoShown && replace.ReplacementBarcodeTag == "FE-1009", "replacement shown");
 
-            await OnMain(() => replace.ReplaceCommand.ExecuteAsync());
+            var button = (await Find<Button>()).Single(b => b.Text == "Replace");
+            Assert.True(button.IsEnabled);
+            await OnMain(() => ((IButtonController)button).SendClicked());
             await WaitForPage("AssetDetailsPage");
             Assert.Equal("Replace Asset | Are you sure you want to replace 'Fire Extinguisher - Dock 1' with 'Dock extinguisher'? | Yes", LastAlert());
             Assert.True(Saw("Toast: Asset replaced."));

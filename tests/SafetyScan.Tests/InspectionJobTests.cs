@@ -1,3 +1,4 @@
+using SafetyScan.LocalizationResources;
 using SafetyScan.Services;
 using SafetyScan.ViewModels;
 using Splat;
@@ -15,6 +16,11 @@ namespace SafetyScan.Tests
         static T Find<T>() => All(Shell.Current.CurrentPage).OfType<T>().First();
 
         static IRestService Rest => Locator.Current.GetService<IRestService>();
+
+        // Taps the visible check box with this label, or the button with this text, on the current page.
+        static void Tick(string label) => All(All(Shell.Current.CurrentPage).OfType<ColoredCheckbox>().First(c => c.Label == label && c.IsVisible)).OfType<CheckBox>().Single().IsChecked = true;
+
+        static void Press(string text) => ((IButtonController)All(Shell.Current.CurrentPage).OfType<Button>().First(b => b.Text == text)).SendClicked();
         // Signs in, finds the tag and presses Inspect.
         static async Task InspectAsync(string tag)
         {
@@ -58,7 +64,7 @@ namespace SafetyScan.Tests
             await AnswerAsync(1, q => Find<Picker>().SelectedIndex = 1);
             await AnswerAsync(2, q => Find<Entry>().Text = "95");
             await AnswerAsync(3, q => Find<Xamarin.Forms.DatePicker>().Date = new DateTime(2024, 3, 7));
-            await AnswerAsync(4, q => { Find<Entry>().Text = "Chain oiled"; q.WasCorrected = true; });
+            await AnswerAsync(4, q => Find<Entry>().Text = "Chain oiled");
             await AnswerAsync(5, q => Find<Picker>().SelectedIndex = 3);
             var edit = await ListAsync();
             await OnMain(() => Find<CheckBox>().IsChecked = true);
@@ -73,7 +79,7 @@ namespace SafetyScan.Tests
             var details = await Rest.GetInspectionDetail(last.InspectionId.ToString());
             Assert.Equal(new[] { "Yes", "Half", "95 C", "03/07/2024", "Chain oiled", "Poor" }, details.Select(d => d.Response));
             Assert.Equal("No No Yes No No No", string.Join(" ", details.Select(d => d.Failed)));
-            Assert.Equal(("Yes", "Yes"), (last.Failed, details[4].CorrectedImmediately));
+            Assert.Equal("Yes", last.Failed);
         }
 
         [Fact]
@@ -88,7 +94,7 @@ namespace SafetyScan.Tests
             await OnMain(() => Find<CheckBox>().IsChecked = false);
             await WaitForPage("EditQuestionPage");
             var question = await Vm<EditQuestionViewModel>();
-            Assert.True(question.IsFailed && question.ShowNotes && !question.ShowWasCorrected);
+            Assert.True(question.IsFailed && question.ShowNotes && question.ShowWasCorrected);
             PhotoPicker picker = await OnMain(() => Find<PhotoPicker>());
             Task Press(string text) => OnMain(() => ((IButtonController)All(picker).OfType<Button>().First(b => b.Text == text)).SendClicked());
             await Press("Take Photo");
@@ -114,6 +120,29 @@ namespace SafetyScan.Tests
             await OnMain(() => edit.SaveCommand.Execute(null));
             await WaitForPage("MainPage");
             await WaitFor(() => Saw("Toast: Inspection saved."), "toast");
+        }
+
+        // Monitor and Failed, ticked before the answer is typed, stay ticked and are saved.
+        [Fact]
+        public async Task FlagsTickedBeforeTheAnswerAreSaved()
+        {
+            await InspectAsync("FL-3001");
+            await OpenAsync(4);
+            await OnMain(() => { Tick(AppResources.LblTextMonitor); Tick(AppResources.LblTextFailed); Find<Entry>().Text = "Chain oiled"; Press(AppResources.BtnSave); });
+            var item = (await ListAsync()).Questions[4].Item;
+            Assert.Equal(("Chain oiled", "Y", "Y"), (item.ItemOptionValue, item.MonitorFlag, item.FailedFlag));
+        }
+
+        // A failure (a reading out of range) shows Corrected Immediately, and ticking it is saved.
+        [Fact]
+        public async Task FailedAnswerCanBeSavedAsCorrected()
+        {
+            await InspectAsync("FL-3001");
+            Answer = (title, message) => true;
+            await OpenAsync(2);
+            await OnMain(() => { Find<Entry>().Text = "95"; Tick(AppResources.LblCheckboxCorrected); Press(AppResources.BtnSave); });
+            var item = (await ListAsync()).Questions[2].Item;
+            Assert.Equal(("Y", "Y"), (item.FailedFlag, item.CorrectedImmediately));
         }
 
         [Fact]

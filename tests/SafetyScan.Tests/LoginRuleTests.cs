@@ -33,7 +33,7 @@ namespace SafetyScan.Tests
             var login = await Vm<LoginViewModel>();
             await OnMain(() => { login.Username = user; login.Password = password; login.AccessCode = code; });
             await OnMain(() => login.LoginCommand.ExecuteAsync());
-            Assert.StartsWith($"{Text(title)} | {Text(message)}", Alerts[0]);
+            Assert.StartsWith($"{Text(title)} | {Text(message)}", Assert.Single(Alerts));
             Assert.Equal(title == "AlertTitleAccessCode", login.IsAccessCodeShown);
             Assert.Equal(0, Variables.Auth);
             Assert.Equal("LoginPage", await OnMain(() => Shell.Current.CurrentPage.GetType().Name));

@@ -174,13 +174,12 @@ namespace SafetyScan.Tests
             return ed;
         }
 
-        // Notes for checked red or yellow; corrected unless checked red or unchecked gray; monitor always.
+        // Notes and corrected for checked red or yellow; monitor always.
         [Theory]
-        [InlineData(true, C.Red, true, false)]
-        [InlineData(true, C.Green, false, true)]
+        [InlineData(true, C.Red, true, true)]
+        [InlineData(true, C.Green, false, false)]
         [InlineData(true, C.Yellow, true, true)]
-        [InlineData(false, C.Gray, false, false)]
-        [InlineData(false, C.Yellow, false, true)]
+        [InlineData(false, C.Yellow, false, false)]
         public void EditorFlags(bool isChecked, C color, bool notes, bool corrected)
         {
             var ed = OpenEditor(new Inspection { FailedFlag = "Y", MonitorFlag = "Y", Notes = "Worn" });

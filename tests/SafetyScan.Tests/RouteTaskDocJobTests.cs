@@ -62,7 +62,9 @@ namespace SafetyScan.Tests
             await Task.Delay(300);
             Assert.Equal("FL-3001 FL-3002 EW-2001 FE-1002 FE-1001 EW-2001", await OnMain(() => string.Join(" ", tasks.Tasks.Select(t => t.AssetTagId))));
 
-            await OnMain(() => All<RadioButton>(Shell.Current.CurrentPage).Single(r => (string)r.Content == "Weekly").IsChecked = true);
+            var weekly = await OnMain(() => All<RadioButton>(Shell.Current.CurrentPage).Single(r => (string)r.Content == "Weekly"));
+            Assert.Equal(Color.Green, weekly.TextColor);   // SafetyScan's branding; blue is ValvoTo EHS's
+            await OnMain(() => weekly.IsChecked = true);
             await WaitFor(() => tasks.Tasks.Count == 1, "weekly tasks");
             Assert.Equal("EW-2001 Weekly", tasks.Tasks[0].AssetTagId + " " + tasks.Tasks[0].TaskFrequencyName);
 

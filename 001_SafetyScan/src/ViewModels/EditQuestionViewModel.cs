@@ -188,9 +188,8 @@ namespace SafetyScan.ViewModels
 
         void CurrentQuestion_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // A change to the question's answer reloads the flags from the Item, which drops any
-            // unsaved flag edits.
-            _FlagsWereLoaded = false;
+            // A change to the question's answer keeps the flags the user set and updates which
+            // fields are shown.
             LoadFlagsFromQuestion();
             SetShowFlags();
         }
@@ -324,11 +323,9 @@ namespace SafetyScan.ViewModels
             // The monitor option is always shown, whatever state the question is in.
             ShowShouldMonitor = true;
 
-            // Notes show for checked red or checked yellow. Corrected shows for anything that is
-            // neither checked red nor unchecked gray. For example, unchecked yellow shows
-            // corrected but not notes.
+            // Notes and corrected show for checked red or checked yellow.
             ShowNotes = ((checkMarkRed && !checkMarkGrayNotChecked) || checkMarkYellow);
-            ShowWasCorrected = ((!checkMarkRed && !checkMarkGrayNotChecked) || checkMarkYellow);
+            ShowWasCorrected = ((checkMarkRed && !checkMarkGrayNotChecked) || checkMarkYellow);
         }
         async Task LoadPhotos()
         {

@@ -41,8 +41,7 @@ namespace SafetyScan.ViewModels
             IDialogService dialogService)
             : base(routing)
         {
-            // Allows multiple executions, so repeated taps can run overlapping lookups.
-            LookupCommand = new AsyncCommand(Lookup, allowsMultipleExecutions: true);
+            LookupCommand = new AsyncCommand(Lookup, allowsMultipleExecutions: false);
 
             _RestService = restService ?? Locator.Current.GetService<IRestService>();
             _DialogService = dialogService ?? Locator.Current.GetService<IDialogService>();

@@ -193,13 +193,6 @@ namespace SafetyScan.ViewModels
             {
                 await SendLoginStepTwo();
             }
-
-            else
-            {
-                // SendLoginStepOne already showed this alert for an empty or "Invalid" reply, so
-                // those cases show it twice, and the SSO notice is followed by it.
-                await ShowInvalidLoginAlert();
-            }
         }
 
         //132 refactored the below method to combine 2 attempts to the service into 1.  step one checks to be sure an email is valid.  step 2 passes the username and PW and will return a pass or fail and the email as a message if pass

@@ -93,8 +93,10 @@ namespace SafetyScan.ViewModels
         {
             // Rebuilds the shown fields from the static assets on each appearance, also after
             // returning from the new-asset page. PassedAssetToReplace must be set before
-            // navigating here or this throws.
+            // navigating here or this throws. The Replace button re-queries, as a new asset may
+            // have been saved as the replacement.
             LoadAssetProperties();
+            ReplaceCommand.RaiseCanExecuteChanged();
             return base.OnPageAppearing();
         }
 

@@ -129,7 +129,7 @@ namespace SafetyScan.ViewModels
             if (Frequencies.Count > 0)
             { return; }
 
-            RadioButtonColor rbColor = _Variables.IsValvoToEHS ? RadioButtonColor.Green : RadioButtonColor.Blue;
+            RadioButtonColor rbColor = _Variables.IsValvoToEHS ? RadioButtonColor.Blue : RadioButtonColor.Green;
             // Labels fall back to "" when a resource is missing so the radio list never gets a
             // null label.
             RadioButtonListItem allFrequencies = new RadioButtonListItem { Value = string.Empty, Label = AppResources.LblFrequencyAll ?? "", Color = rbColor };
