@@ -317,8 +317,9 @@ namespace SafetyScan
                 {
                     var w = args.Target.Location.OriginalString.Trim().ToLower();
                     // Don't do initial check the while the user is still on the Loading page with LoadingViewModel
-                    // Login Assistance opens over the login page as a modal, which Shell navigates too, and closes again
-                    if ((_Variables.Auth == 0) && (w != "///login") && !(CurrentPage is LoginPage && args.Source == ShellNavigationSource.Push || CurrentPage is LoginAssistance) || (_StartUpAuthChecked == 1 && w == "//loading"))
+                    // Login Assistance opens over the login page as a modal, which Shell navigates too (its route is named after
+                    // the page), and closes again; no other page opens from the login page while signed out
+                    if ((_Variables.Auth == 0) && (w != "///login") && !(CurrentPage is LoginPage && w.Contains(nameof(LoginAssistance).ToLower()) || CurrentPage is LoginAssistance && args.Source != ShellNavigationSource.Push) || (_StartUpAuthChecked == 1 && w == "//loading"))
                     {
                         args.Cancel();
                     }

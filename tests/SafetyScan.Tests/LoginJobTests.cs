@@ -122,16 +122,22 @@ namespace SafetyScan.Tests
             Assert.NotEqual(session, Variables.SessionToken);
         }
 
+        // The refused lookup then offers a new asset; Yes, tapped on the login page, opens nothing while signed out.
         [Fact]
         public async Task RefusedRequestLogsOutToLogin()
         {
             await LoginAsync();
+            await OnMain(() => ((MainViewModel)Shell.Current.CurrentPage.BindingContext).AdhocInspectionCommand.ExecuteAsync());
+            var find = await Vm<FindAssetViewModel>();
             Variables.SessionToken = "revoked";
-            var main = await Vm<MainViewModel>();
-            await OnMain(() => main.PageAppearingCommand.Execute(null));
-            await WaitForPage("LoginPage");
-            Assert.Equal($"{AppResources.AlertUnauthorized} | Unauthorized | OK", LastAlert());
-            Assert.Equal((0, null), (Variables.Auth, Variables.SessionToken));
+            var n = Alerts.Count;
+            Answer = (title, message) => title == AppResources.AlertTitleNewAsset && WaitForPage("LoginPage").Wait(15000);
+            await OnMain(() => { Shell.Current.CurrentPage.Descendants().OfType<Entry>().Single().Text = "FE-1002"; Click(Shell.Current.CurrentPage, AppResources.BtnLookup); });
+            await WaitFor(() => Saw("Answer: Yes") && !find.IsBusy, "Yes tapped");
+            Assert.Equal($"{AppResources.AlertUnauthorized} | Unauthorized | OK", Alerts[n]);
+            Assert.StartsWith($"{AppResources.AlertTitleNewAsset} | ", Alerts[n + 1]);
+            Assert.False(Saw("Page: EditAssetPage"));
+            Assert.Equal(((0, null), "LoginPage"), ((Variables.Auth, Variables.SessionToken), await OnMain(() => Shell.Current.CurrentPage.GetType().Name)));
         }
     }
 }

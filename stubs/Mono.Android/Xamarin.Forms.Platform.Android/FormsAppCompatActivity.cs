@@ -84,10 +84,13 @@ namespace Xamarin.Forms.Platform.Android
         private static void ShowAlert(AlertArguments args)
         {
             Headless.Print($"Alert: {args.Title} | {args.Message} | {Buttons(args.Accept, args.Cancel)}");
-            var answer = Headless.AlertAnswer?.Invoke(args.Title, args.Message, args.Accept, args.Cancel);
-            var accept = args.Accept != null && (answer ?? args.Cancel == null);
-            Headless.Print("Answer: " + (accept ? args.Accept : args.Cancel));
-            Headless.Post(() => args.SetResult(accept));
+            // Asked off the main thread, so a driver may wait before it answers, as a person reads first.
+            Task.Run(() => Headless.AlertAnswer?.Invoke(args.Title, args.Message, args.Accept, args.Cancel)).ContinueWith(answer => Headless.Post(() =>
+            {
+                var accept = args.Accept != null && (answer.Result ?? args.Cancel == null);
+                Headless.Print("Answer: " + (accept ? args.Accept : args.Cancel));
+                args.SetResult(accept);
+            }));
         }
 
         private static void ShowActionSheet(ActionSheetArguments args)

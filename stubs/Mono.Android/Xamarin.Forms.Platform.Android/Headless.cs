@@ -9,7 +9,7 @@ namespace Xamarin.Forms.Platform.Android
     /// </summary>
     public static class Headless
     {
-        /// <summary>(title, message, accept, cancel) => true for accept. Null: cancel where there is one, else accept.</summary>
+        /// <summary>(title, message, accept, cancel) => true for accept, asked off the main thread. Null: cancel where there is one, else accept.</summary>
         public static Func<string, string, string, string, bool> AlertAnswer;
 
         /// <summary>(title, cancel, destruction, buttons) => the button chosen. Null: cancel.</summary>
