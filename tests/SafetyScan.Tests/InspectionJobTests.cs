@@ -17,10 +17,9 @@ namespace SafetyScan.Tests
 
         static IRestService Rest => Locator.Current.GetService<IRestService>();
 
-        // Taps the visible check box with this label, or the button with this text, on the current page.
+        // Taps the visible check box with this label on the current page.
         static void Tick(string label) => All(All(Shell.Current.CurrentPage).OfType<ColoredCheckbox>().First(c => c.Label == label && c.IsVisible)).OfType<CheckBox>().Single().IsChecked = true;
 
-        static void Press(string text) => ((IButtonController)All(Shell.Current.CurrentPage).OfType<Button>().First(b => b.Text == text)).SendClicked();
         // Signs in, finds the tag and presses Inspect.
         static async Task InspectAsync(string tag)
         {
@@ -128,7 +127,7 @@ namespace SafetyScan.Tests
         {
             await InspectAsync("FL-3001");
             await OpenAsync(4);
-            await OnMain(() => { Tick(AppResources.LblTextMonitor); Tick(AppResources.LblTextFailed); Find<Entry>().Text = "Chain oiled"; Press(AppResources.BtnSave); });
+            await OnMain(() => { Tick(AppResources.LblTextMonitor); Tick(AppResources.LblTextFailed); Find<Entry>().Text = "Chain oiled"; LoginJobTests.Click(Shell.Current.CurrentPage, AppResources.BtnSave); });
             var item = (await ListAsync()).Questions[4].Item;
             Assert.Equal(("Chain oiled", "Y", "Y"), (item.ItemOptionValue, item.MonitorFlag, item.FailedFlag));
         }
@@ -140,7 +139,7 @@ namespace SafetyScan.Tests
             await InspectAsync("FL-3001");
             Answer = (title, message) => true;
             await OpenAsync(2);
-            await OnMain(() => { Find<Entry>().Text = "95"; Tick(AppResources.LblCheckboxCorrected); Press(AppResources.BtnSave); });
+            await OnMain(() => { Find<Entry>().Text = "95"; Tick(AppResources.LblCheckboxCorrected); LoginJobTests.Click(Shell.Current.CurrentPage, AppResources.BtnSave); });
             var item = (await ListAsync()).Questions[2].Item;
             Assert.Equal(("Y", "Y"), (item.FailedFlag, item.CorrectedImmediately));
         }
