@@ -1,7 +1,13 @@
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Logging;
+using SafetyScan.Services;
+using Splat;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
@@ -62,6 +68,7 @@ namespace SafetyScan.Tests
             _Lines.Clear();
             lock (Alerts) Alerts.Clear();
             Answer = null;
+            RestProxy.Failing.Clear();
             Android.App.Launcher.Start();
             await WaitForPage(expectedPage);
         }
@@ -76,6 +83,47 @@ namespace SafetyScan.Tests
             await OnMain(() => login.AccessCode = AccessCode);
             await OnMain(() => login.LoginCommand.ExecuteAsync());
             await WaitForPage("MainPage");
+            RestProxy.Use();
+        }
+
+        /// <summary>
+        /// The app's web service client as the pages opened from now on get it: each call's name is
+        /// kept in Calls, and a call named in Failing throws, as when the server is out of reach.
+        /// </summary>
+        public class RestProxy : DispatchProxy
+        {
+            public static readonly List<string> Calls = new List<string>();
+            public static readonly HashSet<string> Failing = new HashSet<string>();
+            IRestService _Real;
+
+            public static void Use()
+            {
+                var proxy = Create<IRestService, RestProxy>();
+                ((RestProxy)(object)proxy)._Real = Locator.Current.GetService<IRestService>();
+                lock (Calls) Calls.Clear();
+                Locator.CurrentMutable.RegisterConstant(proxy);
+            }
+
+            protected override object Invoke(MethodInfo method, object[] args)
+            {
+                lock (Calls) Calls.Add(method.Name);
+                if (Failing.Contains(method.Name))
+                    throw new HttpRequestException("Connection refused");
+                try { return method.Invoke(_Real, args); }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Throw(e.InnerException); throw; }
+            }
+        }
+
+        /// <summary>Puts a bare server with these handlers in the stand-in's place, for replies the stand-in never gives.</summary>
+        public static async Task ReplaceServerAsync(Action<WebApplication> map)
+        {
+            await _Server.DisposeAsync();
+            var builder = WebApplication.CreateSlimBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.UseUrls(Url);
+            _Server = builder.Build();
+            map(_Server);
+            await _Server.StartAsync();
         }
 
         public static Task OnMain(Action action) => Headless.RunOnMainThread(() => { action(); return true; });
