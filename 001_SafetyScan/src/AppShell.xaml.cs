@@ -210,9 +210,7 @@ namespace SafetyScan
 
                 foreach (var item in menus)
                 {
-                    // An unrecognised action falls through with the previous iteration's values.
-                    // That adds a duplicate of the last item, or blank values if it is the first
-                    // entry.
+                    // An unrecognised action adds no item.
                     switch (item.Action)
                     {
                         case "settings":
@@ -262,6 +260,8 @@ namespace SafetyScan
                                 break;
                             }
 
+                        default:
+                            continue;
                     }
                     addShellItem(_menu_optionTitle, _menu_optionRoute, _menu_optionImageSource, _shellContent);
                 }
@@ -306,6 +306,7 @@ namespace SafetyScan
             if (_ExitCommand != null && string.Compare(args.Target.Location.OriginalString, "//exit", StringComparison.InvariantCultureIgnoreCase) == 0)
             {
                 _ExitCommand.Execute(null);
+                args.Cancel();
             }
             else
             {

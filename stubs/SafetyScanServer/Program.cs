@@ -1,6 +1,7 @@
 // Stand-in for the vendor's ASMX web service (SafetyScan.asmx, SafetyDocs.asmx) and the sign-in service (/common/oauth2): host and handlers.
 using System.Globalization;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json.Nodes;
 using static SafetyScanServer.Store;
@@ -100,7 +101,10 @@ class Service
                 JsonObject u;
                 try
                 {
-                    var claims = JsonNode.Parse(FromB64(r["token"]));
+                    // The whole id token: its claims count only when the signature is the sign-in stand-in's.
+                    var parts = r["token"].Split('.');
+                    if (parts.Length != 3 || parts[2] != Sign(parts[0] + "." + parts[1])) return new JsonArray();
+                    var claims = JsonNode.Parse(FromB64(parts[1]));
                     u = UserByName(new[] { "email", "upn", "preferred_username" }.Select(k => S(claims, k)).FirstOrDefault(x => x != "") ?? "");
                 }
                 catch { return new JsonArray(); }
@@ -278,10 +282,11 @@ class Service
                 ["aud"] = f["client_id"].ToString(), ["iss"] = "https://sts.signin.example/", ["iat"] = now, ["exp"] = now + 3600,
                 ["email"] = S(u, "Email"), ["upn"] = S(u, "Email"), ["preferred_username"] = S(u, "Email"), ["name"] = S(u, "FirstName") + " " + S(u, "LastName"),
             };
+            var signed = B64("{\"alg\":\"HS256\",\"typ\":\"JWT\"}") + "." + B64(claims.ToJsonString());
             return Results.Text(new JsonObject
             {
                 ["token_type"] = "Bearer", ["expires_in"] = 3600,
-                ["id_token"] = B64("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + B64(claims.ToJsonString()) + ".",
+                ["id_token"] = signed + "." + Sign(signed),
                 ["access_token"] = Guid.NewGuid().ToString("N"),
                 // A refresh token names its user, so it still works after the stand-in restarts.
                 ["refresh_token"] = "rt." + B64(S(u, "Email")),
@@ -492,7 +497,14 @@ class Service
         return "~/files/" + name;
     }
 
-    static string B64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    static string B64(string s) => B64(Encoding.UTF8.GetBytes(s));
+
+    static string B64(byte[] b) => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+
+    // The sign-in stand-in's key for its id tokens, new at each start of the process.
+    static readonly byte[] SigningKey = RandomNumberGenerator.GetBytes(32);
+
+    static string Sign(string headerAndClaims) => B64(HMACSHA256.HashData(SigningKey, Encoding.UTF8.GetBytes(headerAndClaims)));
 
     static string FromB64(string s)
     {

@@ -1,3 +1,5 @@
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using SafetyScan.LocalizationResources;
 using SafetyScan.Models;
 using SafetyScan.Services;
@@ -49,13 +51,18 @@ namespace SafetyScan.Tests
             Assert.Single(Alerts);
         }
 
+        // A bare reply comes from a server in the stand-in's place: one that is no JSON string tells the request failed.
         [Theory]
         [InlineData("", "AlertMessageNotification", "")]                                           // no request
         [InlineData("nobody@example.com", "AlertMessageEmailNotFound", "nobody@example.com")]     // "error"
         [InlineData("onhold@example.com", "AlertMessageVerification", "")]                         // "Success-Verification"
-        public async Task LoginHelpReplyShowsItsAlert(string email, string message, string entryAfter)
+        [InlineData("inspector@example.com", "AlertMessageLoginAssistance", "inspector@example.com", "Sent")]
+        [InlineData("inspector@example.com", "AlertMessageLoginAssistance", "inspector@example.com", "null")]
+        public async Task LoginHelpReplyShowsItsAlert(string email, string message, string entryAfter, string bareReply = null)
         {
             await StartAsync();
+            if (bareReply != null)
+                await ReplaceServerAsync(app => app.MapPost("/SafetyScan.asmx/LoginHelp", () => Results.Text($"<string>{bareReply}</string>", "text/xml")));
             var login = await Vm<LoginViewModel>();
             await OnMain(() => login.LoginAssistanceCommand.ExecuteAsync());
             await WaitForPage("LoginAssistance");
@@ -65,6 +72,19 @@ namespace SafetyScan.Tests
             await WaitFor(() => Alerts.Count > 0, "LoginHelp alert");
             Assert.Equal($"{AppResources.AlertTitleNotification} | {Text(message)} | OK", LastAlert());
             Assert.Equal(entryAfter, await OnMain(() => entry.Text));
+        }
+
+        // The sign-in service sends the user back with an error and no code (consent declined, say).
+        [Fact]
+        public async Task SsoCallbackWithoutACodeShowsInvalidLogin()
+        {
+            await StartAsync();
+            await ReplaceServerAsync(app => app.MapGet("/common/oauth2/authorize", (string redirect_uri, string state) =>
+                Results.Redirect($"{redirect_uri}?error=access_denied&state={state}")));
+            var login = await Vm<LoginViewModel>();
+            await OnMain(() => login.SsoLoginCommand.ExecuteAsync());
+            Assert.StartsWith($"{AppResources.AlertTitle} | {AppResources.AlertMessageInvalidLogin}", Assert.Single(Alerts));
+            Assert.Equal(0, Variables.Auth);
         }
 
         [Fact]
@@ -101,12 +121,13 @@ namespace SafetyScan.Tests
             Assert.Equal(unauthorized, ran);
         }
 
+        // An action the app does not know adds no item.
         [Fact]
         public async Task ShellMenuFromDatabaseHasSettingsLast()
         {
             await StartAsync();
             await App.Database.DropMenuAsync();
-            foreach (var action in new[] { "settings", "docs", "safetyscan" })
+            foreach (var action in new[] { "reports", "settings", "docs", "safetyscan", "reports" })
                 await App.Database.SaveMenuAsync(new Models.MenuItem { Action = action });
             await OnMain(() => ((AppShell)Shell.Current).ReLoadMenuFromDB());
             Assert.Equal(new[] { "Safety Docs", "SafetyScan", "Settings" }, await OnMain(() => Shell.Current.Items.Select(i => i.Title).ToList()));

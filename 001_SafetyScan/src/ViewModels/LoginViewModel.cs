@@ -387,9 +387,12 @@ namespace SafetyScan.ViewModels
                     return;
                 }
 
-                // The indexer throws KeyNotFoundException if "code" is missing, and only
-                // TaskCanceledException is caught here.
-                var code = result.Properties["code"];
+                // A callback without a code (the user declined, say) is an invalid login too.
+                if (!result.Properties.TryGetValue("code", out var code))
+                {
+                    await ShowInvalidLoginAlert();
+                    return;
+                }
 
                 await ProcessSsoCode(code);
             }
@@ -431,9 +434,9 @@ namespace SafetyScan.ViewModels
                 return;
             }
             
-            // A JWT has the form header.payload.signature, so idToken[1] is the base64url claims
-            // part that the server processes.
-            var idToken = microsoftModel.IdToken.Split('.');
+            // The whole token (header.payload.signature) goes to the server, so it can verify the
+            // signature before it trusts the claims.
+            var idToken = microsoftModel.IdToken;
             
             // The tokens are stored before the server accepts the user, so they remain set even if
             // ProcessLoginTokenAsync returns null.
@@ -441,7 +444,7 @@ namespace SafetyScan.ViewModels
             
             _Variables.RefreshToken = microsoftModel.RefreshToken;
 
-            var user = await _RestService.ProcessLoginTokenAsync(idToken[1]);
+            var user = await _RestService.ProcessLoginTokenAsync(idToken);
 
             // microsoftResponse cannot be empty at this point, since the IdToken check above would
             // already have returned.

@@ -46,19 +46,19 @@ namespace SafetyScan.Views
 
                 var content = await client.PostWebServiceAsync(RestService.LoginHelpUrl, parameters);
 
-                // An empty or whitespace reply gets its own alert and stops here, before the JSON
-                // parse.
-                if (string.IsNullOrWhiteSpace(content))
+                // The reply is a JSON string literal. An empty reply, or one that is not such a
+                // string (plain text, or null), gets its own alert and stops here.
+                string message = null;
+                try { message = string.IsNullOrWhiteSpace(content) ? null : JsonConvert.DeserializeObject<string>(content); }
+                catch (JsonException) { }
+
+                if (string.IsNullOrWhiteSpace(message))
                 {
                     await Application.Current.MainPage.DisplayAlert(LocalizationResources.AppResources.AlertTitleNotification, LocalizationResources.AppResources.AlertMessageLoginAssistance, LocalizationResources.AppResources.BtnAlertOK);
                     return;
                 }
 
-                var message = JsonConvert.DeserializeObject<string>(content);
-
-                // Strips every literal "/g" sequence from the reply before it is compared;
-                // DeserializeObject<string> expects the body to be a JSON string literal, so a
-                // plain-text reply makes that call throw.
+                // Strips every literal "/g" sequence from the reply before it is compared.
                 message = message.Replace("/g", "");
 
                 

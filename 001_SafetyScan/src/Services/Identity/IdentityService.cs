@@ -59,8 +59,8 @@ namespace SafetyScan.Services.Identity
                 _Variables.AccessToken = tokens.AccessToken;
                 _Variables.RefreshToken = tokens.RefreshToken;
 
-                // The id token's second part holds the claims the web service reads.
-                return LoadUser(await _RestService.ProcessLoginTokenAsync(tokens.IdToken.Split('.')[1]));
+                // The whole id token goes to the web service, which verifies it before it reads the claims.
+                return LoadUser(await _RestService.ProcessLoginTokenAsync(tokens.IdToken));
             }
             catch
             {
