@@ -20,10 +20,11 @@ namespace SafetyScan.Tests
         // Taps the visible check box with this label on the current page.
         static void Tick(string label) => All(All(Shell.Current.CurrentPage).OfType<ColoredCheckbox>().First(c => c.Label == label && c.IsVisible)).OfType<CheckBox>().Single().IsChecked = true;
 
-        // Signs in, finds the tag and presses Inspect.
-        static async Task InspectAsync(string tag)
+        // Signs in, finds the tag and presses Inspect; the web service calls named fail from then on.
+        static async Task InspectAsync(string tag, params string[] failing)
         {
             await LoginAsync();
+            RestProxy.Failing.UnionWith(failing);
             await OnMain(() => ((MainViewModel)Shell.Current.CurrentPage.BindingContext).AdhocInspectionCommand.ExecuteAsync());
             var find = await Vm<FindAssetViewModel>();
             await OnMain(() => { find.AssetTag = tag; return find.LookupCommand.ExecuteAsync(); });
@@ -46,6 +47,35 @@ namespace SafetyScan.Tests
             await WaitForPage("EditQuestionPage");
             return await Vm<EditQuestionViewModel>();
         }
+
+        // Ticks the first (yes/no) question of the list twice: it fails, and its page opens.
+        static async Task<EditQuestionViewModel> FailFirstAsync()
+        {
+            await ListAsync();
+            await OnMain(() => Find<CheckBox>().IsChecked = true);
+            await OnMain(() => Find<CheckBox>().IsChecked = false);
+            await WaitForPage("EditQuestionPage");
+            return await Vm<EditQuestionViewModel>();
+        }
+
+        // Takes a photo with the question page's picker, once the page has loaded the question's photos (the index is then -1).
+        static async Task TakePhotoAsync(EditQuestionViewModel question)
+        {
+            await WaitFor(() => question.CurrentPhotoIndex == -1, "photos loaded");
+            var file = Path.Combine(Path.GetTempPath(), "safetyscan-photo.jpg");
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+            Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", file);
+            var count = question.Photos.Count;
+            try
+            {
+                await OnMain(() => ((IButtonController)All(Find<PhotoPicker>()).OfType<Button>().First(b => b.Text == "Take Photo")).SendClicked());
+                await WaitFor(() => question.Photos.Count == count + 1, "photo taken");
+            }
+            finally { Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", null); }
+        }
+
+        static Task WaitForConnectionError() =>
+            WaitFor(() => LastAlert() == $"{AppResources.AlertTitleConnection} | {AppResources.AlertMessageConnection} | OK", "connection error");
 
         // Taps question i of the list, answers it on its EditQuestionPage and saves it.
         static async Task AnswerAsync(int i, Action<EditQuestionViewModel> answer)
@@ -142,6 +172,68 @@ namespace SafetyScan.Tests
             await OnMain(() => { Find<Entry>().Text = "95"; Tick(AppResources.LblCheckboxCorrected); LoginJobTests.Click(Shell.Current.CurrentPage, AppResources.BtnSave); });
             var item = (await ListAsync()).Questions[2].Item;
             Assert.Equal(("Y", "Y"), (item.FailedFlag, item.CorrectedImmediately));
+        }
+
+        [Fact]
+        public async Task ChecklistThatCannotLoadShowsAConnectionError()
+        {
+            await InspectAsync("FL-3001", "GetInspection");
+            await WaitForPage("EditInspectionPage");
+            var edit = await Vm<EditInspectionViewModel>();
+            await WaitForConnectionError();
+            Assert.Empty(edit.Questions);
+        }
+
+        // Reloading the list fails, so it keeps its questions: a kept question holds only what was
+        // saved, so a saved photo is not sent again and a cancelled one is gone.
+        [Fact]
+        public async Task KeptQuestionHoldsOnlyItsSavedPhotos()
+        {
+            await InspectAsync("FL-3001");
+            var question = await FailFirstAsync();
+            await TakePhotoAsync(question);
+            RestProxy.Failing.Add("GetInspection");
+            await OnMain(() => question.SaveCommand.ExecuteAsync());
+            await WaitForConnectionError();
+            question = await OpenAsync(0);
+            await WaitFor(() => question.Photos.Count == 1, "photo");
+            await OnMain(() => question.SaveCommand.ExecuteAsync());
+            var item = (await ListAsync()).Questions[0].Item;
+            Assert.Single(await Rest.GetPhotos(item.InspectionId.ToString(), item.InspectionItemId));
+
+            question = await OpenAsync(0);
+            await WaitFor(() => question.Photos.Count == 1, "photo");
+            await TakePhotoAsync(question);
+            await OnMain(() => question.CancelCommand.ExecuteAsync());
+            question = await OpenAsync(0);
+            await WaitFor(() => question.Photos.Count > 0, "photos");
+            Assert.Single(question.Photos);
+        }
+
+        // The server cannot take the photo: the save error shows and the question stays open, not busy.
+        [Fact]
+        public async Task FailedPhotoUploadShowsASaveErrorAndKeepsTheQuestionOpen()
+        {
+            await InspectAsync("FL-3001");
+            var question = await FailFirstAsync();
+            await TakePhotoAsync(question);
+            RestProxy.Failing.Add("UpdatePhotoAsync");
+            await OnMain(() => LoginJobTests.Click(Shell.Current.CurrentPage, AppResources.BtnSave));
+            await WaitFor(() => !question.IsBusy && LastAlert() == $"{AppResources.AssetTitleSavePhoto} | {AppResources.AssetMessageErrorSavePhoto} | OK", "save error");
+            Assert.IsType<Views.EditQuestionPage>(await OnMain(() => Shell.Current.CurrentPage));
+        }
+
+        // A save the server refuses (the session has ended) is not told as saved.
+        [Fact]
+        public async Task RefusedInspectionSaveIsNotShownAsSaved()
+        {
+            await InspectAsync("FL-3001");
+            var edit = await ListAsync();
+            await OnMain(() => Find<CheckBox>().IsChecked = true);
+            Locator.Current.GetService<IVariables>().SessionToken = "revoked";
+            await OnMain(() => edit.SaveCommand.Execute(null));
+            await WaitFor(() => Saw("Toast: " + AppResources.ToastMessageProblemInspection), "problem toast");
+            Assert.False(Saw("Toast: Inspection saved."));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reflection;
 using SafetyScan.LocalizationResources;
 using SafetyScan.Models;
@@ -119,19 +120,27 @@ namespace SafetyScan.Tests
             Assert.Equal((text, text, isChecked), (q.EnteredText, q.Item.ItemOptionValue, q.IsChecked));
         }
 
-        // A stored date shows checked; a picked date saves as MM/dd/yyyy; with none the stored text stays.
+        // A stored date shows checked; a picked date saves as MM/dd/yyyy, whatever the device's culture; with none the stored text stays.
         [Theory]
-        [InlineData("03/07/2024", true)]
-        [InlineData("not a date", false)]
-        [InlineData(null, false)]
-        public async Task Date(string stored, bool isChecked)
+        [InlineData("03/07/2024", true, "en-US")]
+        [InlineData("03/07/2024", true, "es-ES")]
+        [InlineData("not a date", false, "en-US")]
+        [InlineData(null, false, "en-US")]
+        public async Task Date(string stored, bool isChecked, string culture)
         {
-            var q = new DateQuestion(new Inspection { ItemOptionValue = stored });
-            await q.Save();
-            Assert.Equal((isChecked, isChecked ? new DateTime(2024, 3, 7).ToString("MM/dd/yyyy") : stored), (q.IsChecked, q.Item.ItemOptionValue));
-            q.DateEntered = new DateTime(2025, 12, 31);
-            await q.Save();
-            Assert.Equal((true, new DateTime(2025, 12, 31).ToString("MM/dd/yyyy")), (q.IsChecked, q.Item.ItemOptionValue));
+            var deviceCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
+            try
+            {
+                var q = new DateQuestion(new Inspection { ItemOptionValue = stored });
+                Assert.Equal(isChecked ? new DateTime(2024, 3, 7) : (DateTime?)null, q.DateEntered);
+                await q.Save();
+                Assert.Equal((isChecked, stored), (q.IsChecked, q.Item.ItemOptionValue));
+                q.DateEntered = new DateTime(2025, 12, 31);
+                await q.Save();
+                Assert.Equal((true, "12/31/2025"), (q.IsChecked, q.Item.ItemOptionValue));
+            }
+            finally { CultureInfo.CurrentCulture = deviceCulture; }
         }
 
         [Theory]

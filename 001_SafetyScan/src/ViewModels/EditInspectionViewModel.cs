@@ -185,15 +185,14 @@ namespace SafetyScan.ViewModels
         Task NavigateBackToAssetDetails() =>
             Routing.NavigateTo(Device.RuntimePlatform == "iOS" ? "../../../" : "../../");
         /// <summary>
-        /// Any exception turns into false, and the caller reports it as a toast, so no error detail
-        /// reaches the user.
+        /// Any exception, or no item id back (the service refused the save), turns into false, and
+        /// the caller reports it as a toast, so no error detail reaches the user.
         /// </summary>
         async Task<bool> TryToSaveInspectionItemsInService(List<Inspection> items, bool complete)
         {
             try
             {
-                await _RestService.SaveInspection(items, complete);
-                return true;
+                return !string.IsNullOrWhiteSpace(await _RestService.SaveInspection(items, complete));
             }
             catch
             {
@@ -235,7 +234,8 @@ namespace SafetyScan.ViewModels
         {
             var inspectionData = await TryToGetInspectionFromService();
 
-            // If the fetch fails, the questions already shown are kept rather than cleared.
+            // If the fetch fails, its alert has been shown and the questions already shown are kept
+            // rather than cleared.
             if (inspectionData == null)
             {
                 return;
@@ -269,6 +269,7 @@ namespace SafetyScan.ViewModels
             }
             catch
             {
+                await _DialogService.DisplayAlert(AppResources.AlertTitleConnection, AppResources.AlertMessageConnection, AppResources.BtnAlertOK);
                 return null;
             }
         }

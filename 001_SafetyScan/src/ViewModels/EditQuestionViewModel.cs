@@ -196,8 +196,10 @@ namespace SafetyScan.ViewModels
         async Task Cancel()
         {
             // Cancel rolls the question back to its last saved value, including changes made by
-            // the answer control.
+            // the answer control. Its photo changes go too: the photos load again from the service
+            // when it opens next.
             CurrentQuestion?.ResetToPreviousValue();
+            CurrentQuestion?.Item?.Photos.Clear();
             await Routing.GoBack();
         }
         async Task<bool> Validate()
@@ -219,7 +221,7 @@ namespace SafetyScan.ViewModels
                 await _DialogService.DisplayAlert(AppResources.AlertTitleCannotSave, AppResources.AlertMessageMonitor, AppResources.BtnAlertOK);
                 return false;
             }
-            if ((CurrentQuestion?.Item.Photos.Count ?? 0) > 0 && !questionIsAnswered)
+            if ((CurrentQuestion?.Item.Photos.Count(x => !x.ShouldDelete) ?? 0) > 0 && !questionIsAnswered)
             {
                 await _DialogService.DisplayAlert(AppResources.AlertTitleCannotSave, AppResources.AlertMessageSavePhoto, AppResources.BtnAlertOK);
                 return false;
@@ -275,9 +277,18 @@ namespace SafetyScan.ViewModels
                 CurrentQuestion.Item.InspectionItemId = id;
             }
 
-            // Photos are sent after the item so that the item id exists. An exception here stops
-            // the save and leaves the page open.
-            await SavePhotosIfNeeded(CurrentQuestion.Item);
+            // Photos are sent after the item so that the item id exists. An exception here shows
+            // the save error and leaves the page open.
+            try
+            {
+                await SavePhotosIfNeeded(CurrentQuestion.Item);
+            }
+            catch
+            {
+                await _DialogService.DisplayAlert(AppResources.AssetTitleSavePhoto, AppResources.AssetMessageErrorSavePhoto, AppResources.BtnAlertOK);
+                IsBusy = false;
+                return;
+            }
 
             await Routing.GoBack();
             IsBusy = false;
@@ -413,9 +424,10 @@ namespace SafetyScan.ViewModels
             {
                 foreach (var photo in item.Photos)
                 {
-                    // Deleted photos are removed on the server by id. A photo with bytes in memory
-                    // is uploaded, and one that only has a file link is left alone.
-                    if (photo.ShouldDelete)
+                    // Deleted photos are removed on the server by id, unless they never reached it.
+                    // A photo with bytes in memory is uploaded, and one that only has a file link is
+                    // left alone.
+                    if (photo.ShouldDelete && photo.InspectionItemPicId != 0)
                     {
                         await _RestService.DeletePhoto(photo.InspectionItemPicId.ToString());
                     }
@@ -426,11 +438,15 @@ namespace SafetyScan.ViewModels
                         await _RestService.UpdatePhotoAsync(item.InspectionId.ToString(), item.InspectionItemId, photo.InspectionItemPicId.ToString(), photo.Description ?? string.Empty, photo.PhotoBytes);
                     }
                 }
+                // Once sent, the photos load again from the service, with their ids, when the
+                // question opens next, so nothing is sent twice.
+                item.Photos.Clear();
             }
         }
         void ResetCurrentPhotoIndex()
         {
             CurrentPhotoIndex = -1;
+            CurrentPhotoDescription = string.Empty;
         }
         void LoadCurrentPhotoDescription()
         {
@@ -476,7 +492,7 @@ namespace SafetyScan.ViewModels
             if (currentItem.Photos.Where(x => !x.ShouldDelete).Count() > indexOfRemove)
             {
                 // A delete only sets a mark. The server call happens in SavePhotosIfNeeded, and
-                // Cancel does not undo the mark.
+                // Cancel drops the mark with the other photo changes.
                 currentItem.Photos.Where(x => !x.ShouldDelete).ElementAt(indexOfRemove).ShouldDelete = true;
             }
             ResetCurrentPhotoIndex();

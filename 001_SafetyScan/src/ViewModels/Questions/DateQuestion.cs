@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using SafetyScan.LocalizationResources;
@@ -51,7 +52,7 @@ namespace SafetyScan.ViewModels.Questions
             }
 
             // Unparsable stored text leaves the current date as it was.
-            if (DateTime.TryParse(_InitialValue, out DateTime initDate))
+            if (DateTime.TryParse(_InitialValue, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime initDate))
             {
                 DateEntered = initDate;
             }
@@ -63,9 +64,9 @@ namespace SafetyScan.ViewModels.Questions
             // saved.
             if (DateEntered.HasValue)
             {
-                // Stored as month/day/year with the current culture's date separator, for example
-                // "03/07/2024".
-                Item.ItemOptionValue = DateEntered.Value.ToString("MM/dd/yyyy");
+                // Stored as month/day/year with slashes whatever the device's culture, for example
+                // "03/07/2024", and read back the same way.
+                Item.ItemOptionValue = DateEntered.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
             }
 
             _InitialValue = Item.ItemOptionValue;
@@ -76,7 +77,7 @@ namespace SafetyScan.ViewModels.Questions
         private void LoadDateFromInitialValue()
         {
             // Empty or unparsable text leaves DateEntered null, so the question starts unchecked.
-            if (string.IsNullOrWhiteSpace(_InitialValue) || !DateTime.TryParse(_InitialValue, out DateTime initDate))
+            if (string.IsNullOrWhiteSpace(_InitialValue) || !DateTime.TryParse(_InitialValue, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime initDate))
             {
                 return;
             }
