@@ -10,7 +10,7 @@ namespace SafetyScan
         {
             var primary = Color.FromRgb(10, 156, 74);
             var entryDefaultColor = Color.FromRgb(74, 74, 74);
-            var primaryFont = (Font)new FontTypeConverter().ConvertFromInvariantString("Arial");
+            var primaryFont = ((Font)new FontTypeConverter().ConvertFromInvariantString("Arial")).FontFamily;
             Add("Primary", primary);
             Add("EntryDefaultColor", entryDefaultColor);
             Add("PrimaryFont", primaryFont);

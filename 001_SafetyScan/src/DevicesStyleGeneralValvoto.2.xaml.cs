@@ -14,7 +14,7 @@ namespace SafetyScan
 		{
             var priamry = Color.FromRgba(76, 132, 252, 255);
             var entryDefaultColor = Color.FromRgba(32, 51, 60, 255);
-            var primaryFont = (Font)(new FontTypeConverter().ConvertFromInvariantString("Arial"));
+            var primaryFont = ((Font)(new FontTypeConverter().ConvertFromInvariantString("Arial"))).FontFamily;
             this.Add("Primary", priamry);
             this.Add("EntryDefaultColor", entryDefaultColor);
             this.Add("PrimaryFont", primaryFont);

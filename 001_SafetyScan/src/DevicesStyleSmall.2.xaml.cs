@@ -13,7 +13,7 @@ namespace SafetyScan
         {
             Add("Primary", Color.FromHex("#0A9C4A"));
             Add("EntryDefaultColor", Color.FromHex("#000000"));
-            Add("PrimaryFont", (Font)new FontTypeConverter().ConvertFromInvariantString("Arial"));
+            Add("PrimaryFont", ((Font)new FontTypeConverter().ConvertFromInvariantString("Arial")).FontFamily);
 
             Add("Btn_Green_Submit", new Style(typeof(Button))
             {

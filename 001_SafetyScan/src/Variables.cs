@@ -81,8 +81,8 @@ namespace SafetyScan
         /// </summary>
         public bool IsTablet()
         {
-            var idiom = DeviceInfo.Idiom.ToString();
-            var device = DeviceInfo.Platform.ToString();
+            var idiom = DeviceInfo.Idiom.ToString().ToLower();
+            var device = DeviceInfo.Platform.ToString().ToLower();
             var displayInfo = DeviceDisplay.MainDisplayInfo;
             switch (device)
             {

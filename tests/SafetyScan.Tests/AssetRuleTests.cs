@@ -94,5 +94,12 @@ namespace SafetyScan.Tests
             Assert.Contains(DevicesStyleSmall.SharedInstance, merged);
             Assert.DoesNotContain(DevicesStyleGeneral.SharedInstance, merged);
         }
+
+        [Fact]
+        public async Task StyledLabelGetsThePrimaryFont()
+        {
+            await StartAsync();
+            Assert.Equal("Arial", await OnMain(() => new Label { Style = (Style)DevicesStyleGeneralValvoto.SharedInstance["Standard_Label"] }.FontFamily));
+        }
     }
 }

@@ -11,8 +11,8 @@ namespace SafetyScan.Utilities
             // "None" is looked up as it stands, without the attributeName prefix.
             if (text.Equals("None"))
                 return AppResources.ResourceManager.GetString(text);
-            else if (!string.IsNullOrEmpty(AppResources.ResourceManager.GetString(Regex.Replace($"{attributeName}{text}", @"[^1-9a-zA-Z]+", "", RegexOptions.None, TimeSpan.FromMilliseconds(2)))))
-                return AppResources.ResourceManager.GetString(Regex.Replace($"{attributeName}{text}", @"[^1-9a-zA-Z]+", "", RegexOptions.None, TimeSpan.FromMilliseconds(2)));
+            else if (!string.IsNullOrEmpty(AppResources.ResourceManager.GetString(Regex.Replace($"{attributeName}{text}", @"[^0-9a-zA-Z]+", "", RegexOptions.None, TimeSpan.FromMilliseconds(2)))))
+                return AppResources.ResourceManager.GetString(Regex.Replace($"{attributeName}{text}", @"[^0-9a-zA-Z]+", "", RegexOptions.None, TimeSpan.FromMilliseconds(2)));
             else
                 return text;
         }
@@ -21,8 +21,8 @@ namespace SafetyScan.Utilities
         {
 
             // Same key rule without a prefix, so "North-East" looks up "NorthEast".
-            if (!string.IsNullOrEmpty(AppResources.ResourceManager.GetString(Regex.Replace(value, @"[^1-9a-zA-Z]+", "", RegexOptions.None, TimeSpan.FromMilliseconds(2)))))
-                return AppResources.ResourceManager.GetString(Regex.Replace(value, @"[^1-9a-zA-Z]+", "", RegexOptions.None, TimeSpan.FromMilliseconds(2)));
+            if (!string.IsNullOrEmpty(AppResources.ResourceManager.GetString(Regex.Replace(value, @"[^0-9a-zA-Z]+", "", RegexOptions.None, TimeSpan.FromMilliseconds(2)))))
+                return AppResources.ResourceManager.GetString(Regex.Replace(value, @"[^0-9a-zA-Z]+", "", RegexOptions.None, TimeSpan.FromMilliseconds(2)));
             else
                 return value;
 
