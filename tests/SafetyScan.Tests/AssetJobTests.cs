@@ -56,7 +56,7 @@ namespace SafetyScan.Tests
             return await Vm<AssetDetailsViewModel>();
         }
 
-        /// <summary>The replace page of the asset with the first tag, after looking up the second (alerts answered by answer).</summary>
+        /// <summary>The replace page of the asset with the first tag, after looking up the second (null: none; alerts answered by answer).</summary>
         internal static async Task<ReplaceAssetViewModel> ReplaceLookupAsync(string tag, string replacementTag, Func<string, string, bool> answer = null)
         {
             var details = await DetailsAsync(tag);
@@ -64,8 +64,11 @@ namespace SafetyScan.Tests
             await OnMain(() => details.ReplaceAssetCommand.ExecuteAsync());
             await WaitForPage("ReplaceAssetPage");
             var replace = await Vm<ReplaceAssetViewModel>();
-            await OnMain(() => replace.AssetTagToLookup = replacementTag);
-            await OnMain(() => replace.LookupCommand.ExecuteAsync());
+            if (replacementTag != null)
+            {
+                await OnMain(() => replace.AssetTagToLookup = replacementTag);
+                await OnMain(() => replace.LookupCommand.ExecuteAsync());
+            }
             return replace;
         }
 

@@ -1,8 +1,11 @@
+using System.Globalization;
 using SafetyScan.Controls;
+using SafetyScan.LocalizationResources;
 using SafetyScan.Services;
 using SafetyScan.ViewModels;
 using SkiaSharp;
 using Splat;
+using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xunit;
 using static SafetyScan.Tests.AppDriver;
@@ -42,6 +45,96 @@ namespace SafetyScan.Tests
             await WaitForPage(page);
             Assert.Equal(confirm, Saw("Toast: Asset replaced."));
             Assert.Equal(oldStatus, (await Locator.Current.GetService<IRestService>().GetAsset("FL-3002")).AssetStatus);
+        }
+
+        // A lookup that fails (the server out of reach) shows a connection error and offers no new asset.
+        [Theory]
+        [InlineData("FindAssetPage")]
+        [InlineData("ReplaceAssetPage")]
+        public async Task FailedLookupShowsAConnectionErrorAndOffersNoNewAsset(string page)
+        {
+            IAsyncCommand lookup;
+            if (page == "FindAssetPage")
+            {
+                var find = await LookupAsync(null);
+                lookup = find.LookupCommand;
+                await OnMain(() => find.AssetTag = "FL-3003");
+            }
+            else
+            {
+                var replace = await ReplaceLookupAsync("FL-3002", null);
+                lookup = replace.LookupCommand;
+                await OnMain(() => replace.AssetTagToLookup = "FL-3003");
+            }
+            RestProxy.Failing.Add("GetAsset");
+            await OnMain(() => lookup.ExecuteAsync());
+            Assert.Equal($"{AppResources.AlertTitleConnection} | {AppResources.AlertMessageConnection} | OK", LastAlert());
+            Assert.DoesNotContain(Alerts, a => a.StartsWith("Asset Not Found"));
+            Assert.Equal(page, await OnMain(() => Shell.Current.CurrentPage.GetType().Name));
+            Assert.False(await OnMain(() => ((ViewModels.BaseViewModel)Shell.Current.CurrentPage.BindingContext).IsBusy));
+        }
+
+        [Fact]
+        public async Task ReplaceShowsTheReplacementWhenFetchingItAgainFails()
+        {
+            var replace = await ReplaceLookupAsync("FL-3002", "FL-3003");
+            RestProxy.Failing.Add("GetAsset");
+            Answer = (title, message) => true;
+            await OnMain(() => replace.ReplaceCommand.ExecuteAsync());
+            await WaitForPage("AssetDetailsPage");
+            Assert.True(Saw("Toast: Asset replaced."));
+            Assert.Equal("FL-3003", (await Vm<AssetDetailsViewModel>()).BarcodeTag);
+        }
+
+        // Replacing an asset by itself: the server's refusal shows, not "Asset replaced.".
+        [Fact]
+        public async Task RefusedReplaceShowsTheServersReply()
+        {
+            var replace = await ReplaceLookupAsync("FL-3002", "FL-3002");
+            Answer = (title, message) => true;
+            await OnMain(() => replace.ReplaceCommand.ExecuteAsync());
+            Assert.StartsWith("Error | Asset not found | ", LastAlert());
+            Assert.False(Saw("Toast: Asset replaced."));
+            Assert.Equal("ReplaceAssetPage", await OnMain(() => Shell.Current.CurrentPage.GetType().Name));
+        }
+
+        // Back on the editor from another menu item, its fields kept: it is not left busy.
+        [Fact]
+        public async Task EditorShownAgainIsNotBusy()
+        {
+            var details = await DetailsAsync("FE-1002");
+            await OnMain(() => details.EditAssetCommand.ExecuteAsync());
+            var edit = await EditorAsync();
+            await WaitFor(() => !edit.IsBusy, "editor loaded");
+            await OnMain(() => Shell.Current.CurrentItem = Shell.Current.Items[1]);
+            await WaitForPage("SafetyDocsPage");
+            await OnMain(() => Shell.Current.CurrentItem = Shell.Current.Items[0]);
+            await WaitFor(() => Shell.Current.CurrentPage is Views.EditAssetPage, "editor again");
+            await Task.Delay(300);
+            Assert.False(await OnMain(() => edit.IsBusy));
+        }
+
+        // A device whose culture writes decimal commas: the map link keeps decimal points.
+        [Fact]
+        public async Task MapLinkKeepsDecimalPointsOnACommaCulture()
+        {
+            var details = await DetailsAsync("FE-1002");
+            await OnMain(() => details.EditAssetCommand.ExecuteAsync());
+            var edit = await EditorAsync();
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("es-ES");
+            Environment.SetEnvironmentVariable("SAFETYSCAN_LOCATION", "41.5,-87.25");
+            try
+            {
+                var button = (await Find<Button>()).Single(b => b.Text == "Get Location");
+                await OnMain(() => ((IButtonController)button).SendClicked());
+                await WaitFor(() => edit.GeoLocation != null, "position");
+                Assert.Contains("lat=41.5&lon=-87.25&", edit.GeoLocationMapUrl);
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+                Environment.SetEnvironmentVariable("SAFETYSCAN_LOCATION", null);
+            }
         }
 
         [Fact]

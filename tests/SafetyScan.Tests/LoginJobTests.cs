@@ -122,7 +122,7 @@ namespace SafetyScan.Tests
             Assert.NotEqual(session, Variables.SessionToken);
         }
 
-        // The refused lookup then offers a new asset; Yes, tapped on the login page, opens nothing while signed out.
+        // The refused lookup is told as failed, not offered as a new asset; the user ends on the login page, signed out.
         [Fact]
         public async Task RefusedRequestLogsOutToLogin()
         {
@@ -131,13 +131,14 @@ namespace SafetyScan.Tests
             var find = await Vm<FindAssetViewModel>();
             Variables.SessionToken = "revoked";
             var n = Alerts.Count;
-            Answer = (title, message) => title == AppResources.AlertTitleNewAsset && WaitForPage("LoginPage").Wait(15000);
             await OnMain(() => { Shell.Current.CurrentPage.Descendants().OfType<Entry>().Single().Text = "FE-1002"; Click(Shell.Current.CurrentPage, AppResources.BtnLookup); });
-            await WaitFor(() => Saw("Answer: Yes") && !find.IsBusy, "Yes tapped");
-            Assert.Equal($"{AppResources.AlertUnauthorized} | Unauthorized | OK", Alerts[n]);
-            Assert.StartsWith($"{AppResources.AlertTitleNewAsset} | ", Alerts[n + 1]);
+            await WaitFor(() => Alerts.Count == n + 2 && !find.IsBusy, "lookup done");
+            await WaitForPage("LoginPage");
+            Assert.Contains($"{AppResources.AlertUnauthorized} | Unauthorized | OK", Alerts);
+            Assert.Contains($"{AppResources.AlertTitleConnection} | {AppResources.AlertMessageConnection} | OK", Alerts);
+            Assert.DoesNotContain(Alerts, a => a.StartsWith(AppResources.AlertTitleNewAsset));
             Assert.False(Saw("Page: EditAssetPage"));
-            Assert.Equal(((0, null), "LoginPage"), ((Variables.Auth, Variables.SessionToken), await OnMain(() => Shell.Current.CurrentPage.GetType().Name)));
+            Assert.Equal((0, null), (Variables.Auth, Variables.SessionToken));
         }
     }
 }

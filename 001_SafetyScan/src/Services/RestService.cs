@@ -2,6 +2,7 @@ using Sri.Xamarin.Extensions;
 using SafetyScan.Models;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http.Headers;
 using System.Windows.Input;
 using Newtonsoft.Json;
@@ -242,11 +243,10 @@ namespace SafetyScan.Services
             parameters["tablet"] = _Variables.IsTablet() ? "1" : "0";
             parameters["syskey"] = "SYSKEY_PLACEHOLDER";
 
-            // If the request fails, PostAndReturnList returns null and indexing it throws. An
-            // empty list throws ArgumentOutOfRangeException.
+            // A failed request (a null list) or an empty list gives no user.
             var result = await PostAndReturnList<ScanUser>(VerifyUUIDWithSettingsUrl, parameters);
 
-            return result[0];
+            return result?.FirstOrDefault();
 
         }
 
@@ -285,9 +285,8 @@ namespace SafetyScan.Services
             // receives whatever culture format the device uses.
             parameters["currentDateTime"] = DateTime.Now.ToString();
 
-            // FirstOrDefault is called on the list, so a failed request (null list) throws rather
-            // than returning null.
-            var result = (await PostAndReturnList<ScanSummary>(GetScanSummaryUrl, parameters)).FirstOrDefault();
+            // A failed request (a null list) gives no summary.
+            var result = (await PostAndReturnList<ScanSummary>(GetScanSummaryUrl, parameters))?.FirstOrDefault();
 
             return result;
         }
@@ -297,8 +296,8 @@ namespace SafetyScan.Services
             var parameters = CreateServiceParameters();
             parameters["equipmentId"] = equipmentId;
 
-            // Returns null when no asset matches the equipment ID. A failed request throws, as in
-            // GetScanSummary.
+            // Returns null when no asset matches the equipment ID. A failed request throws, so that
+            // the callers can tell it from no asset.
             var result = (await PostAndReturnList<Asset>(LoadAssetUrl, parameters)).FirstOrDefault();
 
             return result;
@@ -449,10 +448,9 @@ namespace SafetyScan.Services
             parameters["divisionId"] = asset.DivisionId.ToString();
             parameters["condition"] = asset.Condition.ToString();
             parameters["status"] = asset.AssetStatus;
-            // Latitude and longitude are converted with the current culture, so some devices will
-            // send a comma as the decimal separator.
-            parameters["lat"] = asset.Latitude.ToString();
-            parameters["lon"] = asset.Longitude.ToString();
+            // Latitude and longitude keep a decimal point, whatever the device's culture.
+            parameters["lat"] = asset.Latitude.ToString(CultureInfo.InvariantCulture);
+            parameters["lon"] = asset.Longitude.ToString(CultureInfo.InvariantCulture);
             parameters["monitorFlag"] = asset.MonitorFlag;
             parameters["failedFlag"] = asset.FailedFlag;
             parameters["maintDate"] = asset.MaintenanceDate;

@@ -174,8 +174,8 @@ namespace SafetyScan.ViewModels
         }
         
         /// <summary>
-        /// Any exception, including one from a null PassedAsset, becomes null, which
-        /// LoadInspectionHistory shows as no history.
+        /// Any exception, including one from a null PassedAsset, shows the connection alert and
+        /// becomes null, which LoadInspectionHistory shows as no history.
         /// </summary>
         private async Task<System.Collections.Generic.List<InspectionHistory>> TryGetInspectionHistory()
         {
@@ -185,6 +185,7 @@ namespace SafetyScan.ViewModels
             }
             catch
             {
+                await _DialogService.DisplayAlert(AppResources.AlertTitleConnection, AppResources.AlertMessageConnection, AppResources.BtnAlertOK);
                 return null;
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -367,10 +368,10 @@ namespace SafetyScan.ViewModels
 
         protected override async Task OnPageAppearing()
         {
-            IsBusy = true;
-
             //If this has already been loaded, then it doesn't need to be again.
             if (!string.IsNullOrWhiteSpace(AssetTag)) return;
+
+            IsBusy = true;
 
             //We need to load all drop downs and set the selections for each before the other values are loaded
             await Task.WhenAll(
@@ -598,11 +599,12 @@ namespace SafetyScan.ViewModels
             var lang = AppsLanguages.en.ToString();
             if (!_Variables.IsEnglish()) lang = AppsLanguages.es.ToString();
 
-            // The link carries the position, the record id and a numeric language code from
-            // GetLangInt. The AssetId is 0 for a record not yet saved.
+            // The link carries the position (with decimal points, whatever the device's culture),
+            // the record id and a numeric language code from GetLangInt. The AssetId is 0 for a
+            // record not yet saved.
             this.GeoLocationMapUrl = $"https://login.assetportal.example/geoLocation.aspx?"
-                + $"lat={GeoLocation.Latitude}"
-                + $"&lon={GeoLocation.Longitude}"
+                + $"lat={GeoLocation.Latitude.ToString(CultureInfo.InvariantCulture)}"
+                + $"&lon={GeoLocation.Longitude.ToString(CultureInfo.InvariantCulture)}"
                 + $"&AssetId={PassedAsset.AssetId}"
                 + $"&lang={lang.GetLangInt()}";
         }

@@ -86,9 +86,16 @@ namespace SafetyScan.ViewModels
 
             IsBusy = true;
 
-            var asset = await TryGetAssetFromService(assetTag);
+            var (failed, asset) = await TryGetAssetFromService(assetTag);
 
-            // A service error also gives null, so a network failure is offered as a new asset too.
+            // A failed lookup is told as such; only a tag that no asset has is offered as a new asset.
+            if (failed)
+            {
+                await _DialogService.DisplayAlert(AppResources.AlertTitleConnection, AppResources.AlertMessageConnection, AppResources.BtnAlertOK);
+                IsBusy = false;
+                return;
+            }
+
             if (asset == null)
             {
                 var confirmMessage = await _DialogService.DisplayYesNoAlert(AppResources.AlertTitleNewAsset, AppResources.AlertMessageNewAsset, AppResources.AlertBtnYes, AppResources.AlertBtnNo);
@@ -119,15 +126,15 @@ namespace SafetyScan.ViewModels
             await Routing.EditAsset(asset, false);
         }
 
-        async Task<Asset> TryGetAssetFromService(string assetTag)
+        async Task<(bool Failed, Asset Asset)> TryGetAssetFromService(string assetTag)
         {
             try
             {
-                return await _RestService.GetAsset(assetTag);
+                return (false, await _RestService.GetAsset(assetTag));
             }
             catch
             {
-                return null;
+                return (true, null);
             }
         }
     }

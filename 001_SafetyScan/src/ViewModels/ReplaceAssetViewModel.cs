@@ -123,9 +123,14 @@ namespace SafetyScan.ViewModels
         {
             IsBusy = true;
 
-            Asset replacement = await TryToGetAssetFromService(assetTag);
-            // A failed or empty lookup offers to create a new asset with this tag instead of
-            // reporting an error.
+            var (failed, replacement) = await TryToGetAssetFromService(assetTag);
+            // A failed lookup is reported; an empty one offers to create a new asset with this tag.
+            if (failed)
+            {
+                await _DialogService.DisplayAlert(AppResources.AlertTitleConnection, AppResources.AlertMessageConnection, AppResources.BtnAlertOK);
+                IsBusy = false;
+                return;
+            }
             if (replacement == null)
             {
                 bool createNewAssetConfirmed = await _DialogService.DisplayYesNoAlert(AppResources.AlertTitleEnterNewAsset, AppResources.AlertMessageEnterNewAsset, AppResources.AlertBtnYes, AppResources.AlertBtnNo);
@@ -151,11 +156,11 @@ namespace SafetyScan.ViewModels
             IsBusy = false;
         }
 
-        private async Task<Asset> TryToGetAssetFromService(string assetTag)
+        private async Task<(bool Failed, Asset Asset)> TryToGetAssetFromService(string assetTag)
         {
-            // Any service error is treated the same as "not found".
-            try { return await _RestService.GetAsset(assetTag); }
-            catch { return null; }
+            // A service error is told apart from "not found".
+            try { return (false, await _RestService.GetAsset(assetTag)); }
+            catch { return (true, null); }
         }
 
         private Task CreateNewAsset(string assetTag)
@@ -200,8 +205,8 @@ namespace SafetyScan.ViewModels
                 if (success)
                 {
                     // The replacement is fetched again by its tag so the details page shows the
-                    // state after the server-side swap.
-                    Asset newAsset = await _RestService.GetAsset(ReplacementBarcodeTag);
+                    // state after the server-side swap; if that fails, it shows it as looked up.
+                    Asset newAsset = (await TryToGetAssetFromService(ReplacementBarcodeTag)).Asset ?? PassedReplacementAsset;
                     // Two back steps leave this page and the page that opened it before the
                     // details page is pushed.
                     await Routing.GoBack();
@@ -219,7 +224,14 @@ namespace SafetyScan.ViewModels
         {
             try
             {
-                await _RestService.ReplaceAsset(PassedAssetToReplace.AssetId, PassedReplacementAsset.AssetId);
+                // As with an asset's save, an empty reply or "Success" means replaced; any other
+                // text is the service's error, shown as it is.
+                var reply = await _RestService.ReplaceAsset(PassedAssetToReplace.AssetId, PassedReplacementAsset.AssetId);
+                if (!string.IsNullOrWhiteSpace(reply) && reply != "Success")
+                {
+                    await _DialogService.DisplayAlert(AppResources.AlertTitleError, reply, AppResources.BtnAlertOK);
+                    return false;
+                }
                 return true;
             }
             catch
