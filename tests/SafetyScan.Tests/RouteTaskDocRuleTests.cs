@@ -82,8 +82,8 @@ namespace SafetyScan.Tests
             await AppDriver.OnMain(() => tasks.PageAppearingCommand.Execute(null));
             await AppDriver.OnMain(() => tasks.SelectedFrequency = tasks.Frequencies.Single(f => f.Label == label));
 
-            // "All" is the first selection: appearing loads it twice and choosing it again loads nothing.
-            Assert.Equal(new[] { "GetTasks()", "GetTasks()" }.Concat(freq == "" ? new string[0] : new[] { $"GetTasks({freq})" }), restCalls.Calls);
+            // "All" is the first selection: appearing loads it once and choosing it again loads nothing.
+            Assert.Equal(new[] { "GetTasks()" }.Concat(freq == "" ? new string[0] : new[] { $"GetTasks({freq})" }), restCalls.Calls);
             Assert.Equal("T" + loads, Assert.Single(tasks.Tasks).AssetTagId);
         }
     }

@@ -65,8 +65,8 @@ namespace SafetyScan.ViewModels
         {
             IsBusy = true;
 
-            // Loading the frequencies selects "All" the first time, which already starts a load
-            // through OnPropertyChanged, so on first appearance the tasks are fetched twice.
+            // Loading the frequencies selects "All" the first time without a load of its own, so
+            // the tasks are fetched once, here.
             LoadFrequencies();
 
             await LoadTasks();
@@ -140,7 +140,9 @@ namespace SafetyScan.ViewModels
             Frequencies.Add(new RadioButtonListItem { Value = "Q", Label = AppResources.LblFrequencyQuarterly ?? "", Color = rbColor });
             Frequencies.Add(new RadioButtonListItem { Value = "B", Label = AppResources.LblFrequencyBiannually ?? "", Color = rbColor });
             Frequencies.Add(new RadioButtonListItem { Value = "A", Label = AppResources.LblFrequencyAnnually ?? "", Color = rbColor });
-            SelectedFrequency = allFrequencies;
+            // Shown as selected without OnPropertyChanged's reload; OnPageAppearing loads the tasks.
+            _SelectedFrequency = allFrequencies;
+            base.OnPropertyChanged(nameof(SelectedFrequency));
         }
     }
 }
