@@ -87,12 +87,11 @@ namespace SafetyScan.Tests
         }
 
         /// <summary>
-        /// The app's web service client as the pages opened from now on get it: each call's name is
-        /// kept in Calls, and a call named in Failing throws, as when the server is out of reach.
+        /// The app's web service client as the pages opened from now on get it: a call named in
+        /// Failing throws, as when the server is out of reach.
         /// </summary>
         public class RestProxy : DispatchProxy
         {
-            public static readonly List<string> Calls = new List<string>();
             public static readonly HashSet<string> Failing = new HashSet<string>();
             IRestService _Real;
 
@@ -100,13 +99,11 @@ namespace SafetyScan.Tests
             {
                 var proxy = Create<IRestService, RestProxy>();
                 ((RestProxy)(object)proxy)._Real = Locator.Current.GetService<IRestService>();
-                lock (Calls) Calls.Clear();
                 Locator.CurrentMutable.RegisterConstant(proxy);
             }
 
             protected override object Invoke(MethodInfo method, object[] args)
             {
-                lock (Calls) Calls.Add(method.Name);
                 if (Failing.Contains(method.Name))
                     throw new HttpRequestException("Connection refused");
                 try { return method.Invoke(_Real, args); }

@@ -118,11 +118,7 @@ namespace SafetyScan.Tests
             File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
             Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", file);
             await InspectAsync("FL-3001");
-            await ListAsync();
-            await OnMain(() => Find<CheckBox>().IsChecked = true);
-            await OnMain(() => Find<CheckBox>().IsChecked = false);
-            await WaitForPage("EditQuestionPage");
-            var question = await Vm<EditQuestionViewModel>();
+            var question = await FailFirstAsync();
             Assert.True(question.IsFailed && question.ShowNotes && question.ShowWasCorrected);
             PhotoPicker picker = await OnMain(() => Find<PhotoPicker>());
             Task Press(string text) => OnMain(() => ((IButtonController)All(picker).OfType<Button>().First(b => b.Text == text)).SendClicked());
