@@ -124,14 +124,19 @@ namespace SafetyScan.Tests
             Task Press(string text) => OnMain(() => ((IButtonController)All(picker).OfType<Button>().First(b => b.Text == text)).SendClicked());
             await Press("Take Photo");
             await Press("Choose Photo");
-            await WaitFor(() => question.Photos.Count == 2, "photos taken");
+            await Press("Take Photo");
+            await WaitFor(() => question.Photos.Count == 3, "photos taken");
             Environment.SetEnvironmentVariable("SAFETYSCAN_CAMERA_FILE", null);
+            // The third photo is deleted before Save: it is never stored.
+            await OnMain(() => picker.SelectedPhotoIndex = 2);
+            await Press("Delete Photo");
             await OnMain(() => { picker.SelectedPhotoIndex = 0; picker.DescriptionFromEditor = "Wire loose"; question.Notes = "Horn silent"; question.ShouldMonitor = true; });
             await Press("Update Description");
             await OnMain(() => question.SaveCommand.ExecuteAsync());
 
             question = await OpenAsync(0);
-            await WaitFor(() => question.Photos.Count == 2, "photos from the server");
+            await WaitFor(() => question.CurrentPhotoIndex == -1, "photos from the server");
+            Assert.Equal(2, question.Photos.Count);
             picker = await OnMain(() => Find<PhotoPicker>());
             await OnMain(() => picker.SelectedPhotoIndex = 1);
             await Press("Delete Photo");

@@ -424,14 +424,14 @@ namespace SafetyScan.ViewModels
             {
                 foreach (var photo in item.Photos)
                 {
-                    // Deleted photos are removed on the server by id, unless they never reached it.
-                    // A photo with bytes in memory is uploaded, and one that only has a file link is
-                    // left alone.
+                    // Deleted photos are removed on the server by id, unless they never reached it,
+                    // and are never uploaded. A photo with bytes in memory is uploaded, and one that
+                    // only has a file link is left alone.
                     if (photo.ShouldDelete && photo.InspectionItemPicId != 0)
                     {
                         await _RestService.DeletePhoto(photo.InspectionItemPicId.ToString());
                     }
-                    else if (photo.PhotoBytes != null)
+                    else if (!photo.ShouldDelete && photo.PhotoBytes != null)
                     {
                         // New photos are sent with id 0, and the service is expected to create
                         // them.
