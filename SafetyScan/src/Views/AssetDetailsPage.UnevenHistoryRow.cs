@@ -7,7 +7,7 @@ namespace SafetyScan.Views {
     
     public partial class AssetDetailsPage : global::Xamarin.Forms.ContentPage {
         
-        private sealed partial class k {
+        private sealed partial class UnevenHistoryRow {
             
             /// <summary>
             /// Builds one history row: four text rows, a 1-unit divider row, and an arrow column

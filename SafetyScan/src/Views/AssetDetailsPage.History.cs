@@ -9,7 +9,7 @@ namespace SafetyScan.Views
         /// The even-row builder's parents: the page first, so its row tap reaches the page's view
         /// model.
         /// </summary>
-        private sealed partial class j
+        private sealed partial class EvenHistoryRow
         {
             internal object[] parentValues;
         }
@@ -17,19 +17,19 @@ namespace SafetyScan.Views
         /// <summary>
         /// The uneven-row builder's parents; it finds the page by the name "this".
         /// </summary>
-        private sealed partial class k
+        private sealed partial class UnevenHistoryRow
         {
             internal object[] parentValues;
         }
 
         /// <summary>
-        /// Gives the history list's selector its row builders: j for even rows, k for uneven rows.
+        /// Gives the history list's selector its row builders: EvenHistoryRow and UnevenHistoryRow.
         /// </summary>
         void SetHistoryTemplates()
         {
             var selector = (AlternatingDataTemplateSelector)Resources["historyTemplateSelector"];
-            selector.EvenTemplate = new DataTemplate(() => new j { parentValues = new object[] { this } }.LoadDataTemplate());
-            selector.UnevenTemplate = new DataTemplate(() => new k { parentValues = new object[] { this } }.LoadDataTemplate());
+            selector.EvenTemplate = new DataTemplate(() => new EvenHistoryRow { parentValues = new object[] { this } }.LoadDataTemplate());
+            selector.UnevenTemplate = new DataTemplate(() => new UnevenHistoryRow { parentValues = new object[] { this } }.LoadDataTemplate());
         }
     }
 }

@@ -8,7 +8,7 @@ namespace SafetyScan.Views
 {
     public partial class AssetDetailsPage : ContentPage
     {
-        private sealed partial class j
+        private sealed partial class EvenHistoryRow
         {
             /// <summary>
             /// Builds one inspection-history row: four text rows, an arrow spanning them, and a
