@@ -94,8 +94,8 @@ namespace SafetyScan.ViewModels
         protected override async Task OnPageAppearing()
         {
             IsBusy = true;
-            UserCanEdit = _Variables.AllowEditAsset == "Y" ? true : false;
-            UserCanReplace = _Variables.AllowReplaceAsset == "Y" ? true : false;
+            UserCanEdit = _Variables.AllowEditAsset == "Y";
+            UserCanReplace = _Variables.AllowReplaceAsset == "Y";
             LoadFromPassedAsset();
             await LoadInspectionHistory();
             IsBusy = false;
@@ -134,10 +134,10 @@ namespace SafetyScan.ViewModels
             // Translated only for app 2 in a non-English language, using the received condition
             // name as the resource key under the EqpCondition prefix; otherwise the name is shown
             // as received.
-            Condition = _Variables.SelectedApp == 2 && !_Variables.IsEnglish() ? 
+            Condition = _Variables.SelectedApp == (int)ApplicationSettings.ApplicationEnum.WatchEHS && !_Variables.IsEnglish() ? 
                 _ResourceManagerUtility.GetKeyValueFromResource(MasterResourcePrefixEnum.EqpCondition.GetDescription(), PassedAsset.ConditionName) : 
                 PassedAsset.ConditionName;
-            Status = _Variables.SelectedApp == 2 && !_Variables.IsEnglish() ?
+            Status = _Variables.SelectedApp == (int)ApplicationSettings.ApplicationEnum.WatchEHS && !_Variables.IsEnglish() ?
                 _ResourceManagerUtility.GetKeyValueFromResource(MasterResourcePrefixEnum.EqpStatus.GetDescription(), PassedAsset.AssetStatusName) : 
                 PassedAsset.AssetStatusName;
             // Any value other than "Y", null included, is shown as No.
@@ -161,7 +161,7 @@ namespace SafetyScan.ViewModels
             }
             // Only the literal "Yes" is localized here; any other Monitor or Failed value is kept
             // as received.
-            if (_Variables.SelectedApp == 2 && !_Variables.IsEnglish())
+            if (_Variables.SelectedApp == (int)ApplicationSettings.ApplicationEnum.WatchEHS && !_Variables.IsEnglish())
             {
                 history.ForEach((p) =>
                 {
@@ -215,26 +215,26 @@ namespace SafetyScan.ViewModels
         private async Task Inspect()
         {
             // Without a route the membership check is skipped and routefrequency stays empty.
-            var isSelectedAssetInRoute = RouteScheduleId > 0;
+            var isRouteSelected = RouteScheduleId > 0;
             var routeFrequency = string.Empty;
-            if (isSelectedAssetInRoute)
+            if (isRouteSelected)
             {
                 var assetIsInRoute = await TryToGetIsAssetInRoute();
                 // Not in the route: warn, then still open the checklist picker, only without the
                 // route frequency. A null result already showed a connection alert and also
                 // continues without it.
-                if (assetIsInRoute != null && assetIsInRoute == false)
+                if (assetIsInRoute == false)
                 {
                     await _DialogService.DisplayAlert(AppResources.AssetAlertTitle, AppResources.AssetAlertMessage, AppResources.BtnAlertOK);
                 }
                 // Send the route frequency to the ChooseChecklistViewModel if
                 // the selected asset is actually in the selected route
-                if (assetIsInRoute != null && (bool)assetIsInRoute)
+                if (assetIsInRoute == true)
                 {
                     routeFrequency = RouteFrequency;
                 }
             }
-            await Routing.NavigateTo($"choosechecklist" +
+            await Routing.NavigateTo("choosechecklist" +
                 $"?assettypeid={PassedAsset.AssetTypeId}" +
                 $"&routefrequency={routeFrequency}" +
                 $"&assetid={PassedAsset.AssetId}");
@@ -247,9 +247,7 @@ namespace SafetyScan.ViewModels
             // result.
             try
             {
-                var isAssetInRoute =
-                    await _RestService.GetIsAssetInRoute(PassedAsset.TagId, RouteScheduleId);
-                return isAssetInRoute;
+                return await _RestService.GetIsAssetInRoute(PassedAsset.TagId, RouteScheduleId);
             }
             catch
             {

@@ -98,8 +98,8 @@ namespace SafetyScan.ViewModels
 
             if (asset == null)
             {
-                var confirmMessage = await _DialogService.DisplayYesNoAlert(AppResources.AlertTitleNewAsset, AppResources.AlertMessageNewAsset, AppResources.AlertBtnYes, AppResources.AlertBtnNo);
-                if (confirmMessage)
+                var confirmed = await _DialogService.DisplayYesNoAlert(AppResources.AlertTitleNewAsset, AppResources.AlertMessageNewAsset, AppResources.AlertBtnYes, AppResources.AlertBtnNo);
+                if (confirmed)
                 {
                     await CreateNewAsset(assetTag);
                 }

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using SafetyScan.Models;
 using SafetyScan.Services;
 using Splat;
+using SafetyScan.Utilities;
 
 namespace SafetyScan.ViewModels
 {
@@ -57,7 +58,7 @@ namespace SafetyScan.ViewModels
             _RestService = restService ?? Locator.Current.GetService<IRestService>();
             InspectionDetails = new ObservableCollection<InspectionDetail>();
 
-            //[087] Added Variables for helper class to translate Alerts to Spanish
+            //Added Variables for helper class to translate Alerts to Spanish
             _Variables = Locator.Current.GetService<IVariables>();
         }
 
@@ -87,9 +88,9 @@ namespace SafetyScan.ViewModels
 
             // Only for app 2 in a non-English language are the literal "Yes" values swapped for
             // the localized button text; any other value passes through unchanged.
-            if (_Variables.SelectedApp == 2 && _Variables.IsEnglish() == false)
+            if (_Variables.SelectedApp == (int)ApplicationSettings.ApplicationEnum.WatchEHS && _Variables.IsEnglish() == false)
             {
-                //[087] Adding in a helper class to translate Alerts to Spanish
+                //Adding in a helper class to translate Alerts to Spanish
                 inspectionDetails.ForEach(p =>
                 {
                     p.Monitor = p.Monitor == "Yes" ? LocalizationResources.AppResources.AlertBtnYes : p.Monitor;

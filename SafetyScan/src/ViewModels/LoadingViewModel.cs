@@ -37,8 +37,8 @@ namespace SafetyScan.ViewModels
         {
             var isAuthenticated = false;
 
-            //47 Make sure the Authentication or UUID are not empty, if so don't let them navigate to the MainTabBar
-            //28 Check Id Token and validate it or refresh token
+            //Make sure the Authentication or UUID are not empty, if so don't let them navigate to the MainTabBar
+            //Check Id Token and validate it or refresh token
             if(!string.IsNullOrWhiteSpace(_Variables.RefreshToken))
             {
                 // Every failed check navigates to login, so the user never stays on the loading
@@ -58,14 +58,14 @@ namespace SafetyScan.ViewModels
                     // loading it carry the user's identity.
                     _SentryLogger.AddUserInfo(_Variables.ScanUserId.ToString(), _Variables.UsersEmail, _Variables.UsersLogin);
 
-                    //80 Added GetMenuHttp to AppShell
+                    //Added GetMenuHttp to AppShell
                     var appShell = Shell.Current as AppShell;
                     // This cast gives null if the current shell is not an AppShell, and the call
                     // would then throw.
                     await appShell.GetMenuHttp();
                 }
             } 
-            else if (!string.IsNullOrWhiteSpace(_Variables.UsersLogin) && _Variables.Auth == 1)               //78 included Auth=1 to not allow navigation to the main tab bar when value is empty, until Authenticated is set to 0 after Auth passes
+            else if (!string.IsNullOrWhiteSpace(_Variables.UsersLogin) && _Variables.Auth == 1)               //included Auth=1 to not allow navigation to the main tab bar when value is empty, until Authenticated is set to 0 after Auth passes
             {
                 //This was added in to verify the login credentials when the Airplane mode is on
                 //  check the login username and password instead of UUID because there is the case that only install the app without first log in
@@ -75,7 +75,7 @@ namespace SafetyScan.ViewModels
                 if (isAuthenticated)
                 {
                     _SentryLogger.AddUserInfo(_Variables.ScanUserId.ToString(), _Variables.UsersEmail, _Variables.UsersLogin);
-                    //80 Added GetMenuHttp to AppShell
+                    //Added GetMenuHttp to AppShell
                     var appShell = Shell.Current as AppShell;
                     await appShell.GetMenuHttp();
                 }

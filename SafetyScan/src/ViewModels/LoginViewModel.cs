@@ -131,7 +131,7 @@ namespace SafetyScan.ViewModels
             ResetPasswordCommand = new AsyncCommand(ResetPassword, allowsMultipleExecutions: false);
             LogoutCommand = new AsyncCommand(Logout, allowsMultipleExecutions: false);
             // Toggling only flips two properties, so repeated taps are allowed.
-            ShowHidePasswordCommand = new AsyncCommand(RevealPassword, allowsMultipleExecutions: true);
+            ShowHidePasswordCommand = new AsyncCommand(ShowHidePassword, allowsMultipleExecutions: true);
 
             LoggedInAsName = _Variables.UsersEmail;
             // Auth equal to 0 means signed out; the logout button also stays hidden for the
@@ -163,7 +163,7 @@ namespace SafetyScan.ViewModels
             }
         }
 
-        //xiv disable back button that was navigating back to the Loading/main screen
+        //disable back button that was navigating back to the Loading/main screen
         protected override Task OnBackButton(BackNavigationSource? source)
         {
             // Returning a completed task swallows back navigation, so the user cannot leave the
@@ -195,7 +195,7 @@ namespace SafetyScan.ViewModels
             }
         }
 
-        //132 refactored the below method to combine 2 attempts to the service into 1.  step one checks to be sure an email is valid.  step 2 passes the username and PW and will return a pass or fail and the email as a message if pass
+        //refactored the below method to combine 2 attempts to the service into 1.  step one checks to be sure an email is valid.  step 2 passes the username and PW and will return a pass or fail and the email as a message if pass
         private async Task<string> SendLoginStepOne()
         {
             var result = await TryToSendLoginStepOneToService();
@@ -224,7 +224,7 @@ namespace SafetyScan.ViewModels
             return result;
         }
 
-        //132 refactored to separate the login steps, needed separate but similar functionality per Phase 2, Step 3 of the login flow.  Don't change the previous workflow, just add the new changes
+        //refactored to separate the login steps, needed separate but similar functionality.  Don't change the previous workflow, just add the new changes
         //Message will return a valid email address (UserId) on success
         private async Task<string> SendLoginStepTwo()
         {
@@ -508,7 +508,7 @@ namespace SafetyScan.ViewModels
             await Routing.NavigateTo("///login");
         }
 
-        private async Task RevealPassword()
+        private async Task ShowHidePassword()
         {
             if (IsPassword)
             {
@@ -522,7 +522,7 @@ namespace SafetyScan.ViewModels
             }
         }
 
-        //132 refactored into two separate sends to Service, One to check for valid email and the second, after the PW is verified, process the 2FA code.
+        //refactored into two separate sends to Service, One to check for valid email and the second, after the PW is verified, process the 2FA code.
         private async Task<string> TryToSendLoginStepOneToService()
         {
             // Failures become null, which step one treats the same as "Invalid".
