@@ -425,8 +425,8 @@ namespace SafetyScan.ViewModels
                 MaintenanceDate = maintenanceDate;
             }
             // Only an exact "Y" counts as set. Null, "y" or any other text reads as false.
-            Monitor = PassedAsset.MonitorFlag == "Y" ? true : false;
-            Failed = PassedAsset.FailedFlag == "Y" ? true : false;
+            Monitor = PassedAsset.MonitorFlag == "Y";
+            Failed = PassedAsset.FailedFlag == "Y";
 
             // A zero latitude or longitude is treated as "no position", so GeoLocation stays at
             // whatever it held before. A real point on the equator or the prime meridian is
@@ -551,11 +551,11 @@ namespace SafetyScan.ViewModels
         /// Returns 0 when nothing is selected, which is the same value the loader treats as no
         /// match. A selected item's Value must be an integer string, or int.Parse throws.
         /// </summary>
-        private int GetSelectedValueAsInteger(DropDownListItem selectedValue)
+        private int GetSelectedValueAsInteger(DropDownListItem selectedItem)
         {
-            if (selectedValue == null) return 0;
+            if (selectedItem == null) return 0;
             
-            return int.Parse(selectedValue.Value);
+            return int.Parse(selectedItem.Value);
         }
 
         /// <summary>
@@ -602,7 +602,7 @@ namespace SafetyScan.ViewModels
             // The link carries the position (with decimal points, whatever the device's culture),
             // the record id and a numeric language code from GetLangInt. The AssetId is 0 for a
             // record not yet saved.
-            this.GeoLocationMapUrl = $"https://login.assetportal.example/geoLocation.aspx?"
+            GeoLocationMapUrl = "https://login.assetportal.example/geoLocation.aspx?"
                 + $"lat={GeoLocation.Latitude.ToString(CultureInfo.InvariantCulture)}"
                 + $"&lon={GeoLocation.Longitude.ToString(CultureInfo.InvariantCulture)}"
                 + $"&AssetId={PassedAsset.AssetId}"

@@ -204,9 +204,9 @@ namespace SafetyScan.ViewModels
         {
             // Saving needs at least one answered question, and one is enough. The others may stay
             // unanswered.
-            var atLEastOneQuestionHasAStatus = Questions.Any(x => x.IsAnswered());
+            var atLeastOneQuestionIsAnswered = Questions.Any(x => x.IsAnswered());
 
-            if (!atLEastOneQuestionHasAStatus)
+            if (!atLeastOneQuestionIsAnswered)
             {
                 if (showValidationErrors)
                 {

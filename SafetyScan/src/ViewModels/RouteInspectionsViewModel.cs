@@ -71,9 +71,9 @@ namespace SafetyScan.ViewModels
                 // otherwise the service value is shown unchanged.
                 if ((_Variables.SelectedApp == (int)ApplicationSettings.ApplicationEnum.WatchEHS) && !_Variables.IsEnglish())
                 {
-                    inspections.ForEach(inspectionRoutes =>
+                    inspections.ForEach(inspection =>
                     {
-                        inspectionRoutes.Status = _ResourceManagerUtility.GetRouteValueFromResource(inspectionRoutes.Status);
+                        inspection.Status = _ResourceManagerUtility.GetRouteValueFromResource(inspection.Status);
                     });
                 }
                 inspections.ForEach(x => Inspections.Add(x));

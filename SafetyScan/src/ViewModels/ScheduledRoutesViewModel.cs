@@ -58,9 +58,9 @@ namespace SafetyScan.ViewModels
                 // resources.
                 if ((_Variables.SelectedApp == (int)ApplicationSettings.ApplicationEnum.WatchEHS) && !_Variables.IsEnglish())
                 {
-                    routes.ForEach(scheduledRoutes =>
+                    routes.ForEach(route =>
                     {
-                        scheduledRoutes.Status = _ResourceManagerUtility.GetRouteValueFromResource(scheduledRoutes.Status);
+                        route.Status = _ResourceManagerUtility.GetRouteValueFromResource(route.Status);
                     });
                 }
                 routes.ForEach(x => Routes.Add(x));
@@ -78,8 +78,8 @@ namespace SafetyScan.ViewModels
         /// Builds a route such as "routeinspections?scheduleId=12&amp;routeFrequency=W"; the keys
         /// must match the QueryProperty names on RouteInspectionsViewModel.
         /// </summary>
-        Task SelectRoute(RouteSchedule arg)
-        { return Routing.NavigateTo(string.Format("{0}?scheduleId={1}&routeFrequency={2}", "routeinspections", arg.RouteScheduleId, arg.RouteFrequency)); }
+        Task SelectRoute(RouteSchedule route)
+        { return Routing.NavigateTo(string.Format("{0}?scheduleId={1}&routeFrequency={2}", Constants.RouteInspectionsRoute, route.RouteScheduleId, route.RouteFrequency)); }
 
     }
 }

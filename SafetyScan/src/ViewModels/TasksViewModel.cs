@@ -105,10 +105,10 @@ namespace SafetyScan.ViewModels
                 // than English.
                 if ((_Variables.SelectedApp == (int)ApplicationSettings.ApplicationEnum.WatchEHS) && !_Variables.IsEnglish())
                 {
-                    tasks.ForEach(taskFrequency =>
+                    tasks.ForEach(task =>
                     {
-                        taskFrequency.TaskFrequencyName = _ResourceManagerUtility.GetRouteValueFromResource(taskFrequency.TaskFrequencyName);
-                        taskFrequency.StatusName = _ResourceManagerUtility.GetRouteValueFromResource(taskFrequency.StatusName);
+                        task.TaskFrequencyName = _ResourceManagerUtility.GetRouteValueFromResource(task.TaskFrequencyName);
+                        task.StatusName = _ResourceManagerUtility.GetRouteValueFromResource(task.StatusName);
                     });
                 }
                 tasks.ForEach(x => Tasks.Add(x));
