@@ -37,7 +37,7 @@ namespace SafetyScan.ViewModels
         bool _WasCorrected;
         /// <summary>
         /// Stops flag values the user has already changed from being overwritten by the Item again.
-        /// It is cleared only when the question raises a property change.
+        /// It is never cleared, so the flags are read from the Item once per view model.
         /// </summary>
         bool _FlagsWereLoaded;
         bool _IsFailed;
@@ -153,7 +153,7 @@ namespace SafetyScan.ViewModels
             CurrentQuestion = PassedQuestion;
             LoadFlagsFromQuestion();
             SetShowFlags();
-            ShowNotesData();
+            LoadNotesFromQuestion();
 
             if (CurrentQuestion != null)
             {
@@ -408,13 +408,11 @@ namespace SafetyScan.ViewModels
             {
                 // Only a single-item Remove or Replace is handled, using its starting index. Reset
                 // and Move are ignored.
-                var indexOfRemove = e.OldStartingIndex;
-                DeletePhoto(indexOfRemove);
+                DeletePhoto(e.OldStartingIndex);
             }
             else if (e.Action == NotifyCollectionChangedAction.Replace)
             {
-                var indexOfExisting = e.OldStartingIndex;
-                UpdatePhoto(indexOfExisting);
+                UpdatePhoto(e.OldStartingIndex);
             }
         }
 
@@ -467,7 +465,7 @@ namespace SafetyScan.ViewModels
                 CurrentPhotoDescription = string.Empty;
             }
         }
-        void AddPhotos(IEnumerable<byte[]> enumerable)
+        void AddPhotos(IEnumerable<byte[]> addedPhotos)
         {
             var currentItem = CurrentQuestion?.Item;
             if (currentItem == null)
@@ -477,7 +475,7 @@ namespace SafetyScan.ViewModels
 
             // Each added photo takes the description currently in the editor. The selection is
             // then cleared.
-            enumerable.ForEach(x => currentItem.Photos.Add(new Photo() { PhotoBytes = x, InspectionItemPicId = 0, Description = CurrentPhotoDescription }));
+            addedPhotos.ForEach(x => currentItem.Photos.Add(new Photo() { PhotoBytes = x, InspectionItemPicId = 0, Description = CurrentPhotoDescription }));
             ResetCurrentPhotoIndex();
         }
 
@@ -516,7 +514,7 @@ namespace SafetyScan.ViewModels
             }
             ResetCurrentPhotoIndex();
         }
-        void ShowNotesData()
+        void LoadNotesFromQuestion()
         {
             // This throws if no question was passed in. Unlike the other loaders, it has no null
             // check.

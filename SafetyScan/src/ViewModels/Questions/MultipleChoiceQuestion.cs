@@ -152,7 +152,7 @@ namespace SafetyScan.ViewModels.Questions
             }
             var mcItemsWarn = Item.MCItemsWarn.Split('~');
 
-            //to get the array index I need to get thew index of the item in the "Items" observable collection, not from the db prop Item.MCItems
+            //to get the array index I need to get the index of the item in the "Items" observable collection, not from the db prop Item.MCItems
             var thisItemIndex = Items.IndexOf(SelectedItem);
 
             // Entries are aligned with Items, not MCItems. For Items [Good, Bad] and MCItemsWarn
@@ -197,7 +197,7 @@ namespace SafetyScan.ViewModels.Questions
 
             var mcItemsFail = Item.MCItemsFail.Split('~');
 
-            //to get the array index I need to get thew index of the item in the "Items" observable collection, not from the db prop Item.MCItems
+            //to get the array index I need to get the index of the item in the "Items" observable collection, not from the db prop Item.MCItems
             var thisItemIndex = Items.IndexOf(SelectedItem);
 
             Item.FailedFlag = thisItemIndex < mcItemsFail.Length && mcItemsFail[thisItemIndex] == "Y" ? "Y" : "N";

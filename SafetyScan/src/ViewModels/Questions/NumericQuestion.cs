@@ -72,9 +72,9 @@ namespace SafetyScan.ViewModels.Questions
         {
             var doSave = true;
 
-            var  isLegithReading = decimal.TryParse(CurrentReading, out decimal reading);
+            var isLegitReading = decimal.TryParse(CurrentReading, out decimal reading);
             // Text that does not parse is saved as typed, without any prompt.
-            if (isLegithReading && showWarnings)
+            if (isLegitReading && showWarnings)
             {
                 if (reading < _Min || reading > _Max)
                 {
@@ -127,8 +127,8 @@ namespace SafetyScan.ViewModels.Questions
             }
 
             var reading = 0m;
-            var isLegithReading = decimal.TryParse(CurrentReading, out reading);
-            if (isLegithReading)
+            var isLegitReading = decimal.TryParse(CurrentReading, out reading);
+            if (isLegitReading)
             {
                 if (reading < _Min || reading > _Max)
                 {
@@ -168,13 +168,13 @@ namespace SafetyScan.ViewModels.Questions
             var fails = Item.MCItemsFail.Split('~');
             var fail = false;
             var reading = 0m;
-            var isLegithReading = decimal.TryParse(CurrentReading, out reading);
+            var isLegitReading = decimal.TryParse(CurrentReading, out reading);
 
-            if (isLegithReading && reading < _Min)
+            if (isLegitReading && reading < _Min)
             {
                 fail = fails.Length >= 1 && fails[0] == "Y";
             }
-            if (isLegithReading && reading > _Max)
+            if (isLegitReading && reading > _Max)
             {
                 fail = fails.Length >= 2 && fails[1] == "Y";
             }
