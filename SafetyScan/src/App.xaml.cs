@@ -112,7 +112,7 @@ namespace SafetyScan
             await Locator.Current.GetService<IDialogService>()
                 .DisplayAlert(title: AppResources.AlertUnauthorized, message: message, okButton: AppResources.BtnAlertOK);
 
-            await Locator.Current.GetService<IRoutingService>().NavigateTo("///login");
+            await Locator.Current.GetService<IRoutingService>().NavigateTo(Constants.LoginPageRoute);
         }
 
         private void LoadStyles()

@@ -46,7 +46,7 @@ namespace SafetyScan
             Routing.RegisterRoute("replaceasset", typeof(ReplaceAssetPage));
             Routing.RegisterRoute("routeinspections", typeof(RouteInspections));
             // This route string keeps the "///" prefix that OnNavigating compares against.
-            Routing.RegisterRoute("///login", typeof(LoginPage));
+            Routing.RegisterRoute(Constants.LoginPageRoute, typeof(LoginPage));
         }
 
         /// <summary>
@@ -60,21 +60,21 @@ namespace SafetyScan
         {
             // An exception from the service propagates and leaves both the stored menu and the
             // shell unchanged.
-            var MenuObj = await _RestService.GetMenuAsync();
+            var menuItems = await _RestService.GetMenuAsync();
             //After getting the new JSON menu, check the number of rows in the local menu table.
             //If there are any, delete them all and then reinsert the new
             if ((await App.Database.GetMenuAsync()).Count > 0)
             {
                 await App.Database.DropMenuAsync();
             }
-            foreach (Models.MenuItem m in MenuObj)
+            foreach (Models.MenuItem m in menuItems)
             {
                 await App.Database.SaveMenuAsync(m);
             }
             await ReLoadMenuFromDB();
             // Navigation to main happens only after the shell items have been rebuilt, so the
             // "main" route exists.
-            await base.GoToAsync("///main");
+            await base.GoToAsync(Constants.MainPageRoute);
         }
 
         private void GetDefaultMenu()
@@ -240,7 +240,7 @@ namespace SafetyScan
                                 var safetyDocDictionary = new Dictionary<string, string>
                                 {
                                     { "accountId", _Variables.AccountID.ToString() },
-                                    { "productId", "7" },
+                                    { "productId", Constants.SafetyDocsProductId },
                                     { "syskey", "YOUR_SYSKEY" }
                                 };
 
@@ -291,9 +291,9 @@ namespace SafetyScan
         {
             // With no saved preference, the current culture stays unchanged. An unknown culture
             // name throws CultureNotFoundException.
-            if (Preferences.Get("UserPreferedLanguage", null) != null)
+            if (Preferences.Get(Constants.languageKeyName, null) != null)
             {
-                string CurrCulture = Preferences.Get("UserPreferedLanguage", null);
+                string CurrCulture = Preferences.Get(Constants.languageKeyName, null);
                 LocalizationResourceManager.Instance.SetCulture(System.Globalization.CultureInfo.GetCultureInfo(CurrCulture));
             }
         }
@@ -316,11 +316,11 @@ namespace SafetyScan
                 // This will always reset back to the login page when app first loads for a user without authentication
                 if (args.CanCancel)
                 {
-                    var w = args.Target.Location.OriginalString.Trim().ToLower();
-                    // Don't do initial check the while the user is still on the Loading page with LoadingViewModel
+                    var location = args.Target.Location.OriginalString.Trim().ToLower();
+                    // Don't do the initial check while the user is still on the Loading page with LoadingViewModel
                     // Login Assistance opens over the login page as a modal, which Shell navigates too (its route is named after
                     // the page), and closes again; no other page opens from the login page while signed out
-                    if ((_Variables.Auth == 0) && (w != "///login") && !(CurrentPage is LoginPage && w.Contains(nameof(LoginAssistance).ToLower()) || CurrentPage is LoginAssistance && args.Source != ShellNavigationSource.Push) || (_StartUpAuthChecked == 1 && w == "//loading"))
+                    if ((_Variables.Auth == 0) && (location != Constants.LoginPageRoute) && !(CurrentPage is LoginPage && location.Contains(nameof(LoginAssistance).ToLower()) || CurrentPage is LoginAssistance && args.Source != ShellNavigationSource.Push) || (_StartUpAuthChecked == 1 && location == Constants.LoadingPageRoute))
                     {
                         args.Cancel();
                     }
@@ -331,7 +331,7 @@ namespace SafetyScan
                     // A navigation that cannot be cancelled to "//loading" marks the startup check
                     // as done. After that, cancellable navigation back to the loading page is
                     // refused.
-                    if (args.Target.Location.OriginalString.Trim().ToLower() == "//loading")
+                    if (args.Target.Location.OriginalString.Trim().ToLower() == Constants.LoadingPageRoute)
                     {
                         _StartUpAuthChecked = 1;
                     }

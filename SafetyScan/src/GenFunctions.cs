@@ -16,9 +16,9 @@ namespace SafetyScan
             object obj;
             if (localresource.TryGetValue(ResourceNameKey, out obj))
             {
-                if (obj is Style)
+                if (obj is Style style)
                 {
-                    return (Style)obj;
+                    return style;
                 }
             }
             throw new Exception(AppResources.ExceptionGetFunctionStyle + " '" + ResourceNameKey + "' " + AppResources.ExceptionGetFunctionLocalResource);
@@ -33,9 +33,9 @@ namespace SafetyScan
             object obj;
             if (App.Current.Resources.TryGetValue(ResourceNameKey, out obj))
             {
-                if (obj is Style)
+                if (obj is Style style)
                 {
-                    return (Style)obj;
+                    return style;
                 }
             }
             throw new Exception(AppResources.ExceptionGetFunctionStyle + " '" + ResourceNameKey + "' " + AppResources.ExceptionGetFunctionLocalResource);

@@ -13,7 +13,7 @@ namespace SafetyScan
     {
         public static string AppVersion = "V " + VersionTracking.CurrentVersion;
 
-        //Prefresses varables name
+        // Preference key names
         private const string _UserId = "Userid";
         private const string _ScanUserId = "ScanUserid";
         private const string _AccountId = "AccountID";
@@ -93,7 +93,7 @@ namespace SafetyScan
                 
                 case "android":
                 {
-                        return idiom == $"tablet";
+                        return idiom == "tablet";
                     }
             }
             return Math.Min(displayInfo.Height / displayInfo.Density,
@@ -342,7 +342,7 @@ namespace SafetyScan
         /// </summary>
         public bool IsEnglish()
         {
-            if (Preferences.Get("UserPreferedLanguage", null) == null || (DeviceInfo.Platform != DevicePlatform.Unknown && Preferences.Get("UserPreferedLanguage", null) != null && Preferences.Get("UserPreferedLanguage", null) == AppsLanguages.en.ToString()))
+            if (Preferences.Get(Constants.languageKeyName, null) == null || (DeviceInfo.Platform != DevicePlatform.Unknown && Preferences.Get(Constants.languageKeyName, null) != null && Preferences.Get(Constants.languageKeyName, null) == AppsLanguages.en.ToString()))
             {
                 return true;
             };

@@ -114,9 +114,7 @@ namespace SafetyScan.Services
             var parameters = CreateServiceParameters();
             parameters["scanUserId"] = _Variables.ScanUserId.ToString();
 
-            var results = await PostAndReturnList<MenuItem>(GetMenuUrl, parameters);
-
-            return results;
+            return await PostAndReturnList<MenuItem>(GetMenuUrl, parameters);
         }
 
         /// <summary>
@@ -231,7 +229,7 @@ namespace SafetyScan.Services
             using (HttpClient http = GetClientWithAuthorization())
             {
                 var content = new FormUrlEncodedContent(parameters);
-                var post = await http.PostAsync(ResetPasswordUrl, content);
+                await http.PostAsync(ResetPasswordUrl, content);
             }
         }
 
@@ -272,9 +270,7 @@ namespace SafetyScan.Services
         {
             using (HttpClient http = GetClientWithAuthorization())
             {
-                var response = await http.GetByteArrayAsync(url);
-
-                return response;
+                return await http.GetByteArrayAsync(url);
             }
         }
 
@@ -286,9 +282,7 @@ namespace SafetyScan.Services
             parameters["currentDateTime"] = DateTime.Now.ToString();
 
             // A failed request (a null list) gives no summary.
-            var result = (await PostAndReturnList<ScanSummary>(GetScanSummaryUrl, parameters))?.FirstOrDefault();
-
-            return result;
+            return (await PostAndReturnList<ScanSummary>(GetScanSummaryUrl, parameters))?.FirstOrDefault();
         }
 
         public async Task<Asset> GetAsset(string equipmentId)
@@ -298,9 +292,7 @@ namespace SafetyScan.Services
 
             // Returns null when no asset matches the equipment ID. A failed request throws, so that
             // the callers can tell it from no asset.
-            var result = (await PostAndReturnList<Asset>(LoadAssetUrl, parameters)).FirstOrDefault();
-
-            return result;
+            return (await PostAndReturnList<Asset>(LoadAssetUrl, parameters)).FirstOrDefault();
         }
 
         public Task<List<InspectionHistory>> GetInspectionHistory(string assetId)
@@ -397,7 +389,7 @@ namespace SafetyScan.Services
             parameters["assetId"] = firstInspection.AssetId.ToString();
             parameters["inspectionId"] = firstInspection.InspectionId.ToString();
             // The server flag is "Y" or "N", not a boolean.
-            parameters["complete"] = complete ? "Y" : "N";
+            parameters["complete"] = complete ? Constants.Yes : Constants.No;
             parameters["inspectionCreateDate"] = DateTime.Now.ToString();
             parameters["offset"] = DateTimeOffset.Now.Offset.ToString();
             parameters["timeZone"] = TimeZoneInfo.Local.StandardName;
@@ -421,8 +413,7 @@ namespace SafetyScan.Services
                 })
                 .ToList();
 
-            var json = JsonConvert.SerializeObject(answers);
-            parameters["json"] = json;
+            parameters["json"] = JsonConvert.SerializeObject(answers);
 
             return PostAndReturnItem<string>(AddInspectionUrl, parameters);
         }
