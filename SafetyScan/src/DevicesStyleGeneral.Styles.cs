@@ -5,7 +5,6 @@ namespace SafetyScan
 {
     public partial class DevicesStyleGeneral : ResourceDictionary
     {
-        [System.CodeDom.Compiler.GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent()
         {
             var primary = Color.FromRgb(10, 156, 74);

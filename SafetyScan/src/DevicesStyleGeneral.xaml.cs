@@ -8,7 +8,7 @@ namespace SafetyScan
     {
         public DevicesStyleGeneral()
         {
-            // Loads the styles defined in XAML; without it the dictionary stays empty.
+            // Adds the styles built in the .Styles.cs part; without it the dictionary stays empty.
             InitializeComponent();
         }
     }

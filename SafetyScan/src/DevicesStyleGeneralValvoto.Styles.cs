@@ -9,13 +9,12 @@ namespace SafetyScan
 		/// Later styles read Primary, EntryDefaultColor and PrimaryFont by key, so those three must
 		/// be added first.
 		/// </summary>
-		[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private void InitializeComponent()
 		{
-            var priamry = Color.FromRgba(76, 132, 252, 255);
+            var primary = Color.FromRgba(76, 132, 252, 255);
             var entryDefaultColor = Color.FromRgba(32, 51, 60, 255);
             var primaryFont = ((Font)(new FontTypeConverter().ConvertFromInvariantString("Arial"))).FontFamily;
-            this.Add("Primary", priamry);
+            this.Add("Primary", primary);
             this.Add("EntryDefaultColor", entryDefaultColor);
             this.Add("PrimaryFont", primaryFont);
 
@@ -413,12 +412,12 @@ namespace SafetyScan
                 Children = { headerStack },
             };
 
-            var HeaderTitleViewGrid = new ContentView
+            var headerTitleViewGrid = new ContentView
             {
                 Content = headerGrid,
             };
 
-            this.Add("HeaderTitleViewGrid", HeaderTitleViewGrid);
+            this.Add("HeaderTitleViewGrid", headerTitleViewGrid);
         }
 	}
 }

@@ -8,7 +8,7 @@ namespace SafetyScan
     {
         public DevicesStyleGeneralValvoto()
         {
-            // Loads the styles declared in the paired XAML; without it the dictionary stays empty.
+            // Adds the styles built in the .Styles.cs part; without it the dictionary stays empty.
             InitializeComponent();
         }
     }

@@ -8,7 +8,7 @@ namespace SafetyScan
 	{
 		public DevicesStyleSmall()
 		{
-			// Loads the XAML-defined styles; without this call the dictionary stays empty.
+			// Adds the styles built in the .Styles.cs part; without this call the dictionary stays empty.
 			InitializeComponent();
 		}
 	}

@@ -24,8 +24,7 @@ namespace SafetyScan.Views
 
         public async void ScanHeader()
         {
-            var x = await _Variables.GetScanHeaderAsync();
-            Shell.SetTitleView(this, x);
+            Shell.SetTitleView(this, await _Variables.GetScanHeaderAsync());
         }
     }
 }

@@ -38,11 +38,11 @@ namespace SafetyScan.Views
             // the phone sizes.
             var deviceType = DeviceInfo.Idiom.ToString().ToLower();
             var devicePlatform = DeviceInfo.Platform.ToString().ToLower();
-            var language = Preferences.Get("UserPreferedLanguage", null);
+            var language = Preferences.Get(Constants.languageKeyName, null);
             // Only "es" gets per-platform sizes; a null or any other language falls through to the
             // English sizes. On a platform that is neither Android nor iOS, Spanish leaves the
             // button at its style defaults.
-            if (language != null && language == "es")
+            if (language != null && language == Constants.languageSpanish)
             {
                 // spanish translations
                 if (devicePlatform == "android")

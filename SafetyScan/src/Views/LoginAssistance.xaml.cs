@@ -15,7 +15,7 @@ namespace SafetyScan.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LoginAssistance : ContentPage
     {
-        IVariables vari = Splat.Locator.Current.GetService<IVariables>();
+        IVariables _Variables = Splat.Locator.Current.GetService<IVariables>();
 
         public LoginAssistance()
         {
@@ -87,15 +87,15 @@ namespace SafetyScan.Views
         /// empty body; any failure, including no mail support on the device, ends silently with no
         /// alert.
         /// </summary>
-        private async void EmailMyCredentialsCommandTwo(System.Object sender, EventArgs e)
+        private async void EmailSupportCommand(System.Object sender, EventArgs e)
         {
             try {
-                var ToRecipients = new List<string>(new[] { "support@helpdesk.example" });
+                var recipients = new List<string>(new[] { "support@helpdesk.example" });
                 var message = new EmailMessage
                 {
                     Subject = LocalizationResources.AppResources.TxtEmailSubject,
                     Body = "",
-                    To = ToRecipients
+                    To = recipients
                 };
                 await Email.ComposeAsync(message);
                 }

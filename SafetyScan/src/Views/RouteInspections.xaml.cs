@@ -27,7 +27,7 @@ namespace SafetyScan.Views
         /// </summary>
         public async void ScanHeader()
         {
-            this.SetValue(Shell.TitleViewProperty, await _Variables.GetScanHeaderAsync());
+            Shell.SetTitleView(this, await _Variables.GetScanHeaderAsync());
         }
     }
 }
