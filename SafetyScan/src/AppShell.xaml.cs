@@ -203,10 +203,10 @@ namespace SafetyScan
                 // after the loop.
                 MainShell.Items.Clear();
 
-                ShellContent _shellContent = new ShellContent();
-                string _menu_optionTitle = string.Empty;
-                string _menu_optionRoute = string.Empty;
-                string _menu_optionImageSource = string.Empty;
+                ShellContent shellContent = new ShellContent();
+                string menuTitle = string.Empty;
+                string menuRoute = string.Empty;
+                string menuImageSource = string.Empty;
 
                 foreach (var item in menus)
                 {
@@ -215,27 +215,26 @@ namespace SafetyScan
                     {
                         case "settings":
                             {
-                                _shellContent = new LoginPage();
-                                _menu_optionTitle = LocalizationResources.AppResources.MenuTitleSettings;
-                                _menu_optionRoute = "login";
-                                _menu_optionImageSource = "icon_about.png";
+                                shellContent = new LoginPage();
+                                menuTitle = LocalizationResources.AppResources.MenuTitleSettings;
+                                menuRoute = "login";
+                                menuImageSource = "icon_about.png";
                                 break;
                             }
                         
 
                         case "safetyscan":
                             {
-                                _shellContent = new MainPage();
-                                _menu_optionTitle = LocalizationResources.AppResources.MenuTitleSafetyScan;
-                                _menu_optionRoute = "main";
-                                _menu_optionImageSource = "icon_feed.png";
+                                shellContent = new MainPage();
+                                menuTitle = LocalizationResources.AppResources.MenuTitleSafetyScan;
+                                menuRoute = "main";
+                                menuImageSource = "icon_feed.png";
                                 break;
                             }
 
                         case "docs":
                             {
-                                String _placeholderText;
-                                _placeholderText = _Variables.IsValvoToEHS ? LocalizationResources.AppResources.TxtSearchDocumentCentral : LocalizationResources.AppResources.TxtSearchSafetyDocs;
+                                var placeholderText = _Variables.IsValvoToEHS ? LocalizationResources.AppResources.TxtSearchDocumentCentral : LocalizationResources.AppResources.TxtSearchSafetyDocs;
 
                                 var safetyDocDictionary = new Dictionary<string, string>
                                 {
@@ -250,20 +249,20 @@ namespace SafetyScan
                                 {
                                     SafetyDocProvider = safetyDocsProvider,
                                     ShellTitleView = await _Variables.GetScanHeaderAsync(),
-                                    PlaceholderText = _placeholderText
+                                    PlaceholderText = placeholderText
                                 };
 
-                                _shellContent = safetyDocsPage;
-                                _menu_optionTitle = _Variables.IsValvoToEHS ? LocalizationResources.AppResources.TxtDocumentCentral : LocalizationResources.AppResources.TxtSafetyDocs;
-                                _menu_optionRoute = "docs";
-                                _menu_optionImageSource = "icon_feed.png";
+                                shellContent = safetyDocsPage;
+                                menuTitle = _Variables.IsValvoToEHS ? LocalizationResources.AppResources.TxtDocumentCentral : LocalizationResources.AppResources.TxtSafetyDocs;
+                                menuRoute = "docs";
+                                menuImageSource = "icon_feed.png";
                                 break;
                             }
 
                         default:
                             continue;
                     }
-                    addShellItem(_menu_optionTitle, _menu_optionRoute, _menu_optionImageSource, _shellContent);
+                    addShellItem(menuTitle, menuRoute, menuImageSource, shellContent);
                 }
 
                 SetupExitShellItem();

@@ -260,26 +260,26 @@ namespace SafetyScan
         /// </summary>
         public async Task<StackLayout> GetScanHeaderAsync()
         {
-            StackLayout GlobalStackLayout = new StackLayout();
-            GlobalStackLayout.Orientation = StackOrientation.Horizontal;
-            GlobalStackLayout.Spacing = 0;
-            GlobalStackLayout.BackgroundColor = Color.FromHex("#4a4a4a");
-            Grid GlobalAlign = new Grid() { };
+            StackLayout headerLayout = new StackLayout();
+            headerLayout.Orientation = StackOrientation.Horizontal;
+            headerLayout.Spacing = 0;
+            headerLayout.BackgroundColor = Color.FromHex("#4a4a4a");
+            Grid titleGrid = new Grid() { };
 
             if (DeviceInfo.Platform.ToString() == "iOS")
             {
-                GlobalAlign.Padding = new Thickness(0, 0, 60, 0);
+                titleGrid.Padding = new Thickness(0, 0, 60, 0);
             }
             else
             {
-                GlobalAlign.Padding = new Thickness(0, 0, 65, 0);
+                titleGrid.Padding = new Thickness(0, 0, 65, 0);
             }
             // Star, Auto, Star columns with the label in the middle one keep the title centred,
             // whatever its length.
-            GlobalAlign.RowDefinitions.Add(new RowDefinition());
-            GlobalAlign.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            GlobalAlign.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto }); //pill size
-            GlobalAlign.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            titleGrid.RowDefinitions.Add(new RowDefinition());
+            titleGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            titleGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto }); //pill size
+            titleGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
             var label = new Label
             {
@@ -287,11 +287,11 @@ namespace SafetyScan
             };
             if (DeviceInfo.Platform.ToString() == "iOS")
             {
-                GlobalAlign.Margin = new Thickness(0, 0, 0, 0);
+                titleGrid.Margin = new Thickness(0, 0, 0, 0);
             }
             else
             {
-                GlobalAlign.Margin = new Thickness(0, 0, 10, 0);
+                titleGrid.Margin = new Thickness(0, 0, 10, 0);
             }
             label.TextColor = Color.White;
             label.FontAttributes = FontAttributes.Bold;
@@ -302,8 +302,8 @@ namespace SafetyScan
                 label.FontSize = 20;
             }
             label.HorizontalOptions = LayoutOptions.Center;
-            GlobalAlign.Children.Add(label, 1, 0);
-            GlobalStackLayout.Children.Add(GlobalAlign);
+            titleGrid.Children.Add(label, 1, 0);
+            headerLayout.Children.Add(titleGrid);
 
             var image = new Image()
             {
@@ -325,8 +325,8 @@ namespace SafetyScan
             {
                 image.Margin = new Thickness(0, 0, 75, 0);
             }
-            GlobalStackLayout.Children.Add(image);
-            return GlobalStackLayout;
+            headerLayout.Children.Add(image);
+            return headerLayout;
         }
 
       

@@ -88,11 +88,11 @@ namespace SafetyScan.Services
             {
                 try
                 {
-                    FormUrlEncodedContent formEncondedData = new FormUrlEncodedContent(parameters);
+                    FormUrlEncodedContent formEncodedData = new FormUrlEncodedContent(parameters);
 
                     // A non-success status returns null before the body is read, so callers cannot
                     // tell an error response from an empty one.
-                    HttpResponseMessage responseMessage = await http.PostAsync(uri, formEncondedData);
+                    HttpResponseMessage responseMessage = await http.PostAsync(uri, formEncodedData);
                     if (!responseMessage.IsSuccessStatusCode)
                     {
                         TryHandleUnauthorizedResponse(responseMessage);
