@@ -135,7 +135,7 @@ namespace SafetyScan.Tests
             await OnMain(() => question.SaveCommand.ExecuteAsync());
 
             question = await OpenAsync(0);
-            await WaitFor(() => question.CurrentPhotoIndex == -1, "photos from the server");
+            await WaitFor(() => question.Photos.Count > 0 && question.Photos.Count == question.CurrentQuestion.Item.Photos.Count, "photos from the server");
             Assert.Equal(2, question.Photos.Count);
             picker = await OnMain(() => Find<PhotoPicker>());
             await OnMain(() => picker.SelectedPhotoIndex = 1);
